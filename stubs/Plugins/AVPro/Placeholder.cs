@@ -1,0 +1,1 @@
+// Stand-in placeholder of the AVPro plugin; its types land with their issue.

@@ -1,0 +1,1 @@
+// Stand-in placeholder of the Vectrosity plugin; its types land with their issue.
