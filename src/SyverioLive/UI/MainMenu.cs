@@ -7,7 +7,7 @@ using CYTATOR.Syverio.UI;
 using CYTATOR.Syverio.Core;
 using CYTATOR.Syverio.Common;
 using CYTATOR.Syverio.Record;
-using static CYTATOR.Syverio.I18n;
+using static CYTATOR.I18n;
 using CYTATOR.Syverio.UI.Popups;
 using CYTATOR.Syverio.Export;
 
