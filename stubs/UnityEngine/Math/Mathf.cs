@@ -80,6 +80,12 @@ namespace UnityEngine
             return to * t + from * (1 - t);
         }
 
+        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime) =>
+            SmoothDamp(current, target, ref currentVelocity, smoothTime, Infinity, Time.deltaTime);
+
+        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed) =>
+            SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
+
         /// <summary>Critically damped spring towards target (Game Programming Gems 4, 1.10), as Unity's.</summary>
         public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
         {
