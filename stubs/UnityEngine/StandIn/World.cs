@@ -275,14 +275,9 @@ namespace UnityEngine.StandIn
             map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             var root = CopyTree(original, map);
             root.name = original.name + "(Clone)";
-            root.transform.m_Parent = null;
-            if (parent != null)
-            {
-                if (worldPositionStays) root.transform.SetParent(parent, true);
-                else { root.transform.m_Parent = parent; parent.m_Children.Add(root.transform); }
-            }
             foreach (var pair in map)
                 if (pair.Key is Component src && !(src is Transform)) CopyFields(src, pair.Value, map);
+            if (parent != null) root.transform.SetParent(parent, worldPositionStays);
             Refresh(root);
             return root;
         }
@@ -322,7 +317,7 @@ namespace UnityEngine.StandIn
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (f.IsInitOnly && !engine) continue;
-                    if (!engine && !(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsNotSerialized) continue;
+                    if (!engine && !(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsDefined(typeof(NonSerializedAttribute))) continue;
                     if (typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
                     f.SetValue(dst, CopyValue(f.GetValue(src), f.GetValue(dst), map));
                 }
