@@ -41,7 +41,8 @@ namespace UnityEngine
         internal void SetActiveSilently(bool value) => m_ActiveSelf = value;
 
         /// <summary>An active object by name, or by a path of names from a root ("a/b").</summary>
-        public static GameObject Find(string name) => World.FindPath(name, true)?.gameObject;
+        public static GameObject Find(string name)
+            => name.Contains('/') ? World.FindPath(name, true)?.gameObject : World.Objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
