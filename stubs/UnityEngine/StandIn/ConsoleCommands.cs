@@ -75,6 +75,12 @@ namespace UnityEngine.StandIn
         internal static void Click(string rest, TextWriter o)
         {
             if (!Resolve(rest, a => a.Length == 0 || IsFloat(a, out _), out var go, out var args, o)) return;
+            // As Unity's raycast: the pointer hits an enabled graphic that is a raycast target, here or below.
+            if (!go.GetComponentsInChildren<Graphic>().Any(g => g.enabled && g.raycastTarget))
+            {
+                o.WriteLine($"{rest}: no graphic to click (enabled, raycast target)");
+                return;
+            }
             float fraction = args.Length == 0 ? 0.5f : float.Parse(args, CultureInfo.InvariantCulture);
             Vector3 point = go.transform.position;
             if (go.transform is RectTransform rt)
