@@ -55,9 +55,13 @@ namespace UnityEngine
         {
             if (wantsToQuit != null)
                 foreach (Func<bool> handler in wantsToQuit.GetInvocationList())
-                    if (!handler()) return;
+                {
+                    try { if (!handler()) return; }
+                    catch (Exception e) { Debug.LogException(e); }
+                }
             foreach (var mb in World.Behaviours.ToArray()) if (mb.m_Awoken) World.Send(mb, "OnApplicationQuit");
-            quitting?.Invoke();
+            try { quitting?.Invoke(); }
+            catch (Exception e) { Debug.LogException(e); }
             Engine.QuitRequested = true;
         }
 
