@@ -69,6 +69,16 @@ namespace CYTATOR
             return args != null && args.Length > 0 ? string.Format(text, args) : text;
         }
 
+        /// <summary>
+        /// Each run starts in the language of UserSession.
+        /// </summary>
+        [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.SubsystemRegistration)]
+        private static void ResetLocale()
+        {
+            s_CurrentLocale = null;
+            s_Translations = null;
+        }
+
         private static Dictionary<string, string> LoadTranslations(Language language)
         {
             var translations = new Dictionary<string, string>();

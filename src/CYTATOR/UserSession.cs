@@ -93,6 +93,15 @@ namespace CYTATOR
             set { m_Language = value; Save(); }
         }
 
+        /// <summary>
+        /// Each run starts from the settings file.
+        /// </summary>
+        [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.SubsystemRegistration)]
+        private static void ResetInstance()
+        {
+            s_Instance = null;
+        }
+
         private static string ShippedChecklist(string fileName)
         {
             return FileUtil.FormatedPath(Path.Combine(Application.streamingAssetsPath, "Checklists", fileName));
