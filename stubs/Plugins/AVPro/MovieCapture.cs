@@ -16,7 +16,7 @@ namespace RenderHeads.Media.AVProMovieCapture
     public class Codec
     {
         public int Index;
-        public string Name;
+        internal string Name;
     }
 
     public static class CodecManager
@@ -35,11 +35,9 @@ namespace RenderHeads.Media.AVProMovieCapture
         public uint TotalEncodedSeconds => FrameRate > 0 ? (uint)(EncodedFrames / FrameRate) : 0;
     }
 
+    /// <summary>Given to CompletedFileWritingAction once the file is written.</summary>
     public class FileWritingHandler
     {
-        public string Path { get; }
-
-        internal FileWritingHandler(string path) => Path = path;
     }
 
     public class CaptureBase : MonoBehaviour
@@ -101,10 +99,10 @@ namespace RenderHeads.Media.AVProMovieCapture
                 Debug.LogError($"Movie capture: ffmpeg failed writing {LastFilePath}");
             m_Encoder.Dispose();
             m_Encoder = null;
-            CompletedFileWritingAction?.Invoke(new FileWritingHandler(LastFilePath));
+            CompletedFileWritingAction?.Invoke(new FileWritingHandler());
         }
 
-        protected void LateUpdate()
+        private void LateUpdate()
         {
             if (!IsCapturing())
                 return;
