@@ -1,1 +1,0 @@
-// Stand-in placeholder of the StandaloneFileBrowser plugin; its types land with their issue.

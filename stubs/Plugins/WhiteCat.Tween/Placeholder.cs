@@ -1,1 +1,0 @@
-// Stand-in placeholder of the WhiteCat.Tween plugin; its types land with their issue.
