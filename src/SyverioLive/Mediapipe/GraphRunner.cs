@@ -198,7 +198,7 @@ namespace CYTATOR.SyverioLive.Mediapipe
 		/// <summary>
 		/// Polls the next landmarks of every output stream.
 		/// </summary>
-		public void TryGetNext(
+		public bool TryGetNext(
 			out NormalizedLandmarkList poseLandmarks,
 			out NormalizedLandmarkList faceLandmarks,
 			out NormalizedLandmarkList leftHandLandmarks,
@@ -208,10 +208,10 @@ namespace CYTATOR.SyverioLive.Mediapipe
 			// same instant.
 			var currentTimestampMicrosec = GetCurrentTimestampMicrosec();
 
-			TryGetNext(m_PoseLandmarksStream, out poseLandmarks, currentTimestampMicrosec);
-			TryGetNext(m_FaceLandmarksStream, out faceLandmarks, currentTimestampMicrosec);
-			TryGetNext(m_LeftHandLandmarksStream, out leftHandLandmarks, currentTimestampMicrosec);
-			TryGetNext(m_RightHandLandmarksStream, out rightHandLandmarks, currentTimestampMicrosec);
+			return TryGetNext(m_PoseLandmarksStream, out poseLandmarks, currentTimestampMicrosec)
+				& TryGetNext(m_FaceLandmarksStream, out faceLandmarks, currentTimestampMicrosec)
+				& TryGetNext(m_LeftHandLandmarksStream, out leftHandLandmarks, currentTimestampMicrosec)
+				& TryGetNext(m_RightHandLandmarksStream, out rightHandLandmarks, currentTimestampMicrosec);
 		}
 
 		private bool TryGetNext(

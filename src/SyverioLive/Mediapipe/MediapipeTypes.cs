@@ -46,7 +46,7 @@ namespace CYTATOR.SyverioLive.Mediapipe
     /// </summary>
     public enum MediapipeHandLandmarks
     {
-        Wrist = 0,
+        WRIST = 0,
         ThumbCMC = 1,
         ThumbMCP = 2,
         ThumbIP = 3,
@@ -84,33 +84,33 @@ namespace CYTATOR.SyverioLive.Mediapipe
     public enum PoseLandmark
     {
         //trunk
-        LeftShoulder = 0,
-        RightShoulder = 1,
+        LEFT_SHOULDER = 0,
+        RIGHT_SHOULDER = 1,
 
         //upper extremities
-        LeftElbow = 2,
-        RightElbow = 3,
-        LeftWrist = 4,
-        RightWrist = 5,
+        LEFT_ELBOW = 2,
+        RIGHT_ELBOW = 3,
+        LEFT_WRIST = 4,
+        RIGHT_WRIST = 5,
 
         //inferior extremities
-        LeftHip = 6,
-        RightHip = 7,
-        LeftKnee = 8,
-        RightKnee = 9,
-        LeftAnkle = 10,
-        RightAnkle = 11,
-        LeftHeel = 12,
-        RightHeel = 13,
-        LeftFootIndex = 14,
-        RightFootIndex = 15,
+        LEFT_HIP = 6,
+        RIGHT_HIP = 7,
+        LEFT_KNEE = 8,
+        RIGHT_KNEE = 9,
+        LEFT_ANKLE = 10,
+        RIGHT_ANKLE = 11,
+        LEFT_HEEL = 12,
+        RIGHT_HEEL = 13,
+        LEFT_FOOT_INDEX = 14,
+        RIGHT_FOOT_INDEX = 15,
         
-        Chest = 16,
-        Hips = 17,
+        SPINE = 16,
+        PELVIS = 17,
 
-        LeftHeadReference = 18,
-        RightHeadReference = 19,
-        TopHeadReference = 20,
-        BottomHeadReference = 21
+        LEFT_EYE = 18,
+        RIGHT_EYE = 19,
+        MOUTH_LEFT = 20,
+        MOUTH_RIGHT = 21
     }
 }
