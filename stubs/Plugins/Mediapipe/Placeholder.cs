@@ -1,1 +1,0 @@
-// Stand-in placeholder of the Mediapipe plugin; its types land with their issue.
