@@ -3,6 +3,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 namespace CYTATOR.Syverio.Devices.Empatica
 {
