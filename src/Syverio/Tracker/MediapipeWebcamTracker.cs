@@ -1,7 +1,4 @@
 using UnityEngine;
-using CYTATOR.Syverio.Utils;
-using CYTATOR.Syverio.MotionCapture;
-using CYTATOR.Syverio.Mathematics;
 using CYTATOR.SyverioLive.Mediapipe;
 
 namespace CYTATOR.Syverio.Tracker

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using CYTATOR.Syverio.Utils;
 
 
 namespace CYTATOR.Syverio.Tracker

@@ -1,5 +1,4 @@
 using UnityEngine;
-using CYTATOR.Syverio.UserInput;
 
 namespace CYTATOR.Syverio.Tracker
 {
