@@ -14,7 +14,6 @@ namespace CYTATOR.Syverio.Storage
     public interface ITake
     {
         int ID { get; }
-        int ProjectID { get; }
         string Name { get; }
         DateTime Date { get; }
         string Comment { get; }
