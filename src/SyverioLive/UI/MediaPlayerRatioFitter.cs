@@ -57,7 +57,7 @@ namespace CYTATOR.SyverioLive.UI
 
 				// Only these players raise texture events. Any other player falls through to full
 				// size with the RawImage's current ratio, and the crop toggle is hidden.
-				if (vPlayer is AVProVideoPlayerAdapter || vPlayer is VideoPlayerWrapper)
+				if (vPlayer is AVProVideoPlayerAdapter)
 				{
 					// Show crop button
 					if (m_CropToggle != null) m_CropToggle.gameObject.Activate();
@@ -93,7 +93,7 @@ namespace CYTATOR.SyverioLive.UI
 			{
 				AbstractPlayer vPlayer = MonoBehaviourSingleton<MediaPlatform>.Instance.Player;
 
-				if (vPlayer is AVProVideoPlayerAdapter || vPlayer is VideoPlayerWrapper)
+				if (vPlayer is AVProVideoPlayerAdapter)
 				{
 					// Must mirror the subscription in OnEnable so a disabled component is not
 					// resized by later textures.
