@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using Debug = UnityEngine.Debug;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 namespace CYTATOR.SyverioLive.Tools
 {
