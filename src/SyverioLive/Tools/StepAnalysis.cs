@@ -1,7 +1,6 @@
 using System.Diagnostics;
 using Debug = UnityEngine.Debug;
 using UnityEngine;
-using Debug = UnityEngine.Debug;
 
 namespace CYTATOR.SyverioLive.Tools
 {
