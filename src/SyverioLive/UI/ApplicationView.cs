@@ -5,7 +5,6 @@ using CYTATOR.Syverio.Common;
 using CYTATOR.Syverio.UI;
 using CYTATOR.Syverio.UI.Popups;
 using CYTATOR.Syverio.Record;
-using CYTATOR.Syverio.Labeling;
 using CYTATOR.Syverio.Labeling.UI;
 using CYTATOR.Syverio.Tracker;
 using CYTATOR.Syverio.Ergo;

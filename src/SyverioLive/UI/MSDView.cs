@@ -1,6 +1,5 @@
 using CYTATOR.Syverio;
 using CYTATOR.Syverio.Common;
-using CYTATOR.Syverio.Event;
 using CYTATOR.Syverio.Record;
 using CYTATOR.Syverio.Storage;
 using CYTATOR.SyverioLive.UI;
