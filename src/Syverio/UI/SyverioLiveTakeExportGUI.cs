@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using System.IO;
 using CYTATOR.Syverio.Ergo;
-using CYTATOR.Syverio.Utils;
 using CYTATOR.Syverio.Common;
 using CYTATOR.Syverio.Storage;
 using CYTATOR.Syverio.Tracker;

@@ -1,5 +1,4 @@
 using System.IO;
-using AVProPlayer;
 using Google.Protobuf;
 using CYTATOR.Syverio;
 using CYTATOR.Syverio.Common;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.IO;
-using AVProPlayer;
 using Google.Protobuf;
 using CYTATOR.Syverio;
 using CYTATOR.Syverio.Common;

@@ -2,7 +2,6 @@ using CYTATOR.Syverio.Animation;
 using CYTATOR.Syverio.Common;
 using CYTATOR.Syverio.Ergo;
 using CYTATOR.Syverio.Infra;
-using CYTATOR.Syverio.SDK.Performance;
 using CYTATOR.Syverio.Tracker;
 using UnityEngine;
 using UnityEngine.UI;
