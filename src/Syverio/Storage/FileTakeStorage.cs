@@ -9,7 +9,7 @@ namespace CYTATOR.Syverio.Storage
 {
     /// <summary>
     /// Keeps the projects and takes under UserSession.ProjectPath: a folder per project and per take, and the index
-    /// in Storage.bin. A changed ProjectPath is read on the next call; a folder without index starts with one project.
+    /// in Storage.bin. A changed ProjectPath is read on the next call; a folder without index starts with one project, the current one.
     /// </summary>
     public class FileTakeStorage : AbstractTakeStorage
     {
@@ -96,7 +96,8 @@ namespace CYTATOR.Syverio.Storage
         {
             var project = new Project { ID = ++Data.LastID, Name = name };
             m_Index.Projects.Add(project);
-            m_Index.CurrentProjectID = project.ID;
+            if (m_Index.CurrentProjectID == 0)
+                m_Index.CurrentProjectID = project.ID;
             Directory.CreateDirectory(Path.Combine(m_IndexFolder, "Project" + project.ID));
             Save();
             return project;
