@@ -9,8 +9,6 @@ namespace CYTATOR.Syverio.Devices
     {
         public GameObject HumanoidPrefab;
 
-        public GameObject Humanoid { get; private set; }
-
         public event Action<GameObject> OnHumanoidInstantiated;
         public event Action OnHumanoidKilled;
 
@@ -21,9 +19,9 @@ namespace CYTATOR.Syverio.Devices
                 Debug.LogWarning("DeviceSpawner: no humanoid prefab.");
                 return;
             }
-            Humanoid = Instantiate(HumanoidPrefab);
-            Humanoid.SetActive(true);
-            OnHumanoidInstantiated?.Invoke(Humanoid);
+            GameObject humanoid = Instantiate(HumanoidPrefab);
+            humanoid.SetActive(true);
+            OnHumanoidInstantiated?.Invoke(humanoid);
         }
     }
 }

@@ -17,8 +17,8 @@ namespace CYTATOR.Syverio.Ergo
     public class AvatarAssessment
     {
         /// <summary>A bone is at level i when its angle (degrees) is below THRESHOLDS[i]; else at the last level.</summary>
-        public static readonly float[] THRESHOLDS = { 20f, 45f, 90f };
-        public static int LevelCount => THRESHOLDS.Length + 1;
+        private static readonly float[] THRESHOLDS = { 20f, 45f, 90f };
+        private static int LevelCount => THRESHOLDS.Length + 1;
 
         /// <summary>Per coloured bone: the segment from one bone to the next.</summary>
         private static readonly HumanBodyBones[,] SEGMENTS =
@@ -58,7 +58,7 @@ namespace CYTATOR.Syverio.Ergo
         }
 
         /// <summary>The angle of a bone away from the neutral pose, in degrees (0 when the rig lacks it).</summary>
-        public float GetBoneAngle(ColoredBone bone)
+        private float GetBoneAngle(ColoredBone bone)
         {
             Vector3? segment = Segment((int)bone);
             Vector3? neutral = m_Neutral[(int)bone];
@@ -107,7 +107,7 @@ namespace CYTATOR.Syverio.Ergo
     /// <summary>The levels of an assessment as colours.</summary>
     public class AvatarColorLevels
     {
-        public static readonly Color[] LEVEL_COLORS =
+        private static readonly Color[] LEVEL_COLORS =
         {
             new Color(0f, 0.8f, 0f), new Color(1f, 0.9f, 0f), new Color(1f, 0.5f, 0f), new Color(0.9f, 0f, 0f)
         };

@@ -15,7 +15,6 @@ namespace CYTATOR.Syverio.Playback
         public bool Playing { get; private set; }
         public float Time { get; private set; }
         public float Duration { get; private set; }
-        public float Proportion => Duration > 0 ? Time / Duration : 0;
 
         private static AbstractPlayer Player
             => MonoBehaviourSingleton<MediaPlatform>.Exists ? MonoBehaviourSingleton<MediaPlatform>.Instance.Player : null;

@@ -43,7 +43,7 @@ namespace CYTATOR.Syverio.Record
     /// </summary>
     public class TakeManager : MonoBehaviourSingleton<TakeManager>
     {
-        public const string MOTION_FILE = "MotionCapture";
+        private const string MOTION_FILE = "MotionCapture";
 
         private readonly MocapSerializer m_Mocap = new MocapSerializer();
         private SyverioAvatar m_RecordedAvatar;
