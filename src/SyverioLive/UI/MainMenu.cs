@@ -39,6 +39,35 @@ namespace CYTATOR.SyverioLive.UI
         [SerializeField]
         private InteractablePopupWindow m_SettingsGuiPrefab;
 
+        public void Initialize(MainView mainView)
+        {
+            GetMenuItem(MainView.Project).Toggle.onValueChanged.AddListener(OnProjectToggleChanged);
+            GetMenuItem(MainView.Live).Toggle.onValueChanged.AddListener(OnLiveToggleChanged);
+            GetMenuItem(MainView.Dashboard).Toggle.onValueChanged.AddListener(OnDashboardToggleChanged);
+            GetMenuItem(MainView.Statistics).Toggle.onValueChanged.AddListener(OnStatisticsToggleChanged);
+            m_SettingsToggle.onValueChanged.AddListener(OpenSettingsPopup);
+            m_ExportToggle.onClick.AddListener(ExportStatsToExcel);
+
+            TakeManager takeManager = MonoBehaviourSingleton<TakeManager>.Instance;
+            takeManager.Recorder.OnRecordStarted += LockLiveViews;
+            takeManager.Recorder.OnRecordStopped += UnlockLiveViews;
+            takeManager.OnTakeLoaded += UnlockReplayViews;
+            takeManager.OnTakeUnloaded += LockReplayViews;
+
+            // The tween's end is the folded menu.
+            Tweener tweener = GetComponent<Tweener>();
+            tweener.enabled = false;
+            tweener.isForward = UserSession.Instance.MainMenuFolded;
+            tweener.normalizedTime = tweener.isForward ? 1f : 0f;
+            tweener.onArriveAtEnding += FoldMainMenu;
+            tweener.onBackToBeginning += UnfoldMainMenu;
+            GetComponent<Button>().onClick.AddListener(tweener.Toggle);
+
+            ActivateExportMenuItem(false);
+            LockReplayViews();
+            OpenView(mainView);
+        }
+
         public void ActivateExportMenuItem(bool activate)
         {
             m_ExportToggle.gameObject.SetActive(activate);
