@@ -1,5 +1,4 @@
 using System.Diagnostics;
-using Debug = UnityEngine.Debug;
 using UnityEngine;
 
 namespace CYTATOR.SyverioLive.Tools
