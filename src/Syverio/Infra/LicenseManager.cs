@@ -6,7 +6,7 @@ using UnityEngine;
 namespace CYTATOR.Syverio.Infra
 {
     /// <summary>
-    /// Shows the licence information; this program checks no licence.
+    /// Shows the licence information.
     /// </summary>
     public static class LicenseManager
     {
@@ -14,7 +14,7 @@ namespace CYTATOR.Syverio.Infra
         {
             string versionFile = Path.Combine(Application.streamingAssetsPath, "AppVersion.txt");
             string version = File.Exists(versionFile) ? File.ReadAllText(versionFile).Trim() : I18n.Tr("unknown version");
-            PopupManager.OpenMessageBox(I18n.Tr("{0} {1}{2}(c) {3}{2}Licence: unlimited, no key is checked.",
+            PopupManager.OpenMessageBox(I18n.Tr("{0} {1}{2}(c) {3}",
                 Application.productName, version, Environment.NewLine, Application.companyName));
         }
     }
