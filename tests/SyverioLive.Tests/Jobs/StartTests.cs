@@ -26,7 +26,7 @@ namespace SyverioLive.Tests.Jobs
             var server = Process.Start(Path.Combine(bin, "EmpaticaBLEServer.exe"), "KEY 127.0.0.1 28000");
             try
             {
-                while (!IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpListeners().Any(e => e.Port == 28000))
+                for (int i = 0; i < 100 && !IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpListeners().Any(e => e.Port == 28000); i++)
                     Thread.Sleep(50);
                 env.Start();
 
@@ -72,6 +72,9 @@ namespace SyverioLive.Tests.Jobs
                 using var env = new TestEnv();
                 env.Start();
                 string screen = env.Do("show");
+                // The logo is read in the background.
+                for (int i = 0; i < 100 && !screen.Contains("ClientLogo: Image 3x2"); i++, Thread.Sleep(20), Engine.Step())
+                    screen = env.Do("show");
                 Assert.Contains("Canvas/Header/ClientLogo: Image 3x2", screen);
                 Assert.Contains("Canvas/Header/AppVersion: Text \"unknown version\"", screen);
             }

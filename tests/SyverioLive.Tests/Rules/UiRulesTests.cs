@@ -1,8 +1,6 @@
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using CYTATOR;
-using CYTATOR.Syverio.Common;
 using CYTATOR.Syverio.Storage;
 using CYTATOR.SyverioLive;
 using UnityEngine;
