@@ -217,7 +217,9 @@ namespace UnityEngine.StandIn
 
         internal static void Clear()
         {
-            foreach (var go in Roots.ToList()) DestroyNow(go);
+            // Objects made while the scene is torn down (a singleton read in an OnDestroy) go as well, as when Unity closes it.
+            for (int round = 0; round < 4 && Roots.Any(); round++)
+                foreach (var go in Roots.ToList()) DestroyNow(go);
             Objects.Clear();
             Behaviours.Clear();
             s_Coroutines.Clear();

@@ -1,0 +1,48 @@
+using System.Linq;
+using CYTATOR.Syverio.Common;
+using CYTATOR.Syverio.Ergo;
+using CYTATOR.SyverioLive.Mediapipe;
+using CYTATOR.SyverioLive.UI;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+using static SyverioLive.Tests.Jobs.Helpers2D;
+
+namespace SyverioLive.Tests.Jobs
+{
+    public class WebcamTrackingTests
+    {
+        [Fact]
+        public void WebcamLandmarksTurnTheAvatarAndDrawTheColouredSkeletonHiddenWithoutAPoseAndRestartedOnAWebcamChange()
+        {
+            using var env = new TestEnv();
+            // 20 frames of a person whose right wrist is raised above the elbow, then 40 frames without anybody.
+            Start(env, env.MarkerVideo("webcam.mp4", 60, f => f < 20 ? TestEnv.Standing(60) : Enumerable.Empty<(int, int, int, int)>()));
+            Engine.Step(19);
+
+            var animator = Focused.Animator;
+            Vector3 forearm = animator.GetBoneTransform(HumanBodyBones.RightHand).position - animator.GetBoneTransform(HumanBodyBones.RightLowerArm).position;
+            // Elbow (122, 101) to wrist (115, 72) in the picture: up and a little to the avatar's right.
+            Assert.Equal(0, Vector3.Distance(new Vector3(7 / 320f, 29 / 240f).normalized, forearm.normalized), 3);
+
+            var screen = MonoBehaviourSingleton<ApplicationView>.Instance.LiveView.CameraRendering;
+            var rightArm = Lines(Focused.GetComponent<AvatarDisplay2D>())[3];
+            Assert.True(rightArm.active);
+            Assert.Equal(string.Join(" ", OnScreen(134, 67, screen), OnScreen(122, 101, screen), OnScreen(115, 72, screen)), string.Join(" ", rightArm.points2));
+            var levels = Focused.Assessment.ColorLevels;
+            Assert.Equal(new Color32[] { levels.GetBoneColor(ColoredBone.RightUpperArm), levels.GetBoneColor(ColoredBone.RightLowerArm) }, rightArm.colors);
+            Assert.NotEqual(rightArm.colors[0], rightArm.colors[1]);
+
+            // The picture is empty from here: the fifth frame without a pose hides the skeleton.
+            Engine.Step(1);
+            Assert.True(rightArm.active);
+            Engine.Step(4);
+            Assert.False(rightArm.active);
+
+            // Opening the stream again is a new webcam: the tracking restarts on it (its first frames show the person).
+            env.Do("click Canvas/LiveView/CameraStream/Stream");
+            Engine.Step(5);
+            Assert.True(rightArm.active);
+        }
+    }
+}
