@@ -33,10 +33,10 @@ namespace SyverioLive.Tests.Jobs
             Assert.Equal(new Color32[] { levels.GetBoneColor(ColoredBone.RightUpperArm), levels.GetBoneColor(ColoredBone.RightLowerArm) }, rightArm.colors);
             Assert.NotEqual(rightArm.colors[0], rightArm.colors[1]);
 
-            // The picture is empty from here: the fifth frame without a pose hides the skeleton.
+            // The picture has been empty for three frames: the fifth without a pose hides the skeleton.
             Engine.Step(1);
             Assert.True(rightArm.active);
-            Engine.Step(4);
+            Engine.Step(1);
             Assert.False(rightArm.active);
 
             // Opening the stream again is a new webcam: the tracking restarts on it (its first frames show the person).
