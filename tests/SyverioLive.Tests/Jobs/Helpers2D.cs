@@ -12,29 +12,30 @@ using UnityEngine.StandIn;
 
 namespace SyverioLive.Tests.Jobs
 {
-    /// <summary>What the jobs of the 2D skeleton and the takes read from the program.</summary>
     static class Helpers2D
     {
         public const string Takes = "Canvas/ProjectView/Takes/TakesManager(Clone)";
 
         public static AbstractTakeStorage Storage => MonoBehaviourSingleton<AbstractTakeStorage>.Instance;
 
-        /// <summary>
-        /// The program's start. MediapipeResourceManager writes the model files once per run into the persistent data
-        /// path of that time, which never changes in a run of the program but does from test to test: they are put
-        /// back there first.
-        /// </summary>
+        /// <summary>The program's start, after PrepareModels.</summary>
         public static void Start(TestEnv env, string webcam = null)
         {
-            foreach (string asset in (string[])typeof(MediapipeResourceManager).GetField("m_DependentAssets", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))
-                MediapipeResourceManager.Instance.PrepareAsset(asset);
+            PrepareModels();
             env.Start(webcam);
         }
 
         /// <summary>
-        /// Starts the program, imports a marker video (a person lifting the right wrist by 3 pixels a frame) on the
-        /// Project view and waits for its take.
+        /// MediapipeResourceManager writes the model files once per run into the persistent data path of then (fixed in a
+        /// run of the program, not from test to test): puts them back there.
         /// </summary>
+        public static void PrepareModels()
+        {
+            foreach (string asset in (string[])typeof(MediapipeResourceManager).GetField("m_DependentAssets", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))
+                MediapipeResourceManager.Instance.PrepareAsset(asset);
+        }
+
+        /// <summary>Starts, imports a marker video (the right wrist lifted by 3 pixels a frame) and waits for its take.</summary>
         public static ITake ImportTake(TestEnv env, int frames = 20)
         {
             Start(env);
@@ -48,9 +49,9 @@ namespace SyverioLive.Tests.Jobs
 
         public static SyverioAvatar Focused => MonoBehaviourSingleton<ErgoController>.Instance.FocusedAvatar;
 
-        /// <summary>The lines of a 2D skeleton (part 0 the body: torso, right leg, left leg, right arm, left arm; part 1 the neck).</summary>
-        public static List<VectorLine> Lines(AvatarDisplay2D display, int part = 0)
-            => (List<VectorLine>)Field(((IList)Field(Field(display, "m_Avatar"), "m_BodyParts"))[part], "m_Lines");
+        /// <summary>The body lines of a 2D skeleton: torso, right leg, left leg, right arm, left arm.</summary>
+        public static List<VectorLine> Lines(AvatarDisplay2D display)
+            => (List<VectorLine>)Field(((IList)Field(Field(display, "m_Avatar"), "m_BodyParts"))[0], "m_Lines");
 
         public static object Field(object o, string name)
         {
@@ -61,17 +62,16 @@ namespace SyverioLive.Tests.Jobs
             }
         }
 
-        /// <summary>The direction of the focused avatar's right forearm, from its elbow to its wrist.</summary>
         public static Vector3 RightForearm()
         {
             var animator = Focused.Animator;
             return (animator.GetBoneTransform(HumanBodyBones.RightHand).position - animator.GetBoneTransform(HumanBodyBones.RightLowerArm).position).normalized;
         }
 
-        /// <summary>A person's right forearm from the elbow (122, 101) of TestEnv.Standing to its wrist raised by lift, as the avatar should turn it.</summary>
+        /// <summary>The right forearm of TestEnv.Standing(lift) from the elbow (122, 101) to the wrist (115, 132 - lift), in the avatar's space.</summary>
         public static Vector3 ExpectedForearm(int lift) => new Vector3(7 / 320f, (lift - 31) / 240f).normalized;
 
-        /// <summary>Where a marker drawn at pixel (x, y) of a 320x240 picture lies on a screen rect (its 2x2 centre, y up from the top).</summary>
+        /// <summary>Where a 2x2 marker at pixel (x, y) of a 320x240 picture lies on a screen (y up from the top).</summary>
         public static Vector2 OnScreen(int x, int y, RectTransform screen)
             => Vector2.Scale(new Vector2((x + 1) / 320f, -(y + 1) / 240f), screen.rect.size);
     }

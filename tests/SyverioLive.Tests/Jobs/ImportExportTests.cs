@@ -18,7 +18,9 @@ namespace SyverioLive.Tests.Jobs
         {
             using var env = new TestEnv();
             Start(env);
-            string video = env.MarkerVideo("lifting.mp4", 20, f => TestEnv.Standing(3 * f));
+            // A person lifting the right wrist by 3 pixels a frame, the left hand seen from frame 10, nobody in frame 19.
+            string video = env.MarkerVideo("lifting.mp4", 20, f => f == 19 ? new (int, int, int, int)[0]
+                : TestEnv.Standing(3 * f).Append((f < 10 ? 0 : 3, 0, 200, 150)));
             env.Do("click Canvas/MainMenu/Project");
             Engine.Step();
             env.Do($"click {Takes}/Import", video);
@@ -33,10 +35,13 @@ namespace SyverioLive.Tests.Jobs
             Assert.Equal(File.ReadAllBytes(video), File.ReadAllBytes(take.TakeFile(Storage.GetVideo(take.ID).Filename)));
             var mocap = Storage.GetMocap(take.ID);
             Assert.Equal(("ImportedVideo", 20), (mocap.Tracking, MocapClip.Load(take.TakeFile(mocap.Filename)).FrameCount));
-            // Frame f's landmarks at f: the right wrist (slot 5, y negated) 3f pixels higher each frame.
+            // Frame f's landmarks at f: the right wrist (slot 5, y negated) 3f pixels higher each frame, none in frame 19;
+            // the left hand's wrist in place of the pose's (slot 4) once the hand is seen.
             var landmarks = Serializer.Deserialize<LandmarksArraySerializable>(take.TakeFile(take.GenerateTakeFileName("Landmarks", "bin")));
-            Assert.Equal(Enumerable.Range(0, 20).Select(f => (float)(3 * f - 133)),
-                landmarks.poseLandmarksContainers.Select(frame => (float)System.Math.Round(frame.ToVector3Landmarks()[5].y * 240, 3)));
+            var pose = landmarks.poseLandmarksContainers.Select(frame => frame.ToVector3Landmarks()).ToArray();
+            Assert.Equal(Enumerable.Range(0, 20).Select(f => f < 19 ? 3 * f - 133 : 0f), pose.Select(frame => (float)System.Math.Round(frame[5].y * 240, 3)));
+            Assert.Equal(Enumerable.Range(0, 20).Select(f => f < 10 ? 0 : 21), landmarks.leftHandLandmarksContainers.Select(hand => hand.landmarks?.Length ?? 0));
+            Assert.Equal(new UnityEngine.Vector3(-201 / 320f, -151 / 240f, 0).ToString("F4"), pose[10][4].ToString("F4"));
         }
 
         [Fact]

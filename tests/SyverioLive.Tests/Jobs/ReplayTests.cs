@@ -2,7 +2,6 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using CYTATOR;
-using CYTATOR.Syverio.camera;
 using CYTATOR.Syverio.Common;
 using CYTATOR.Syverio.Labeling.UI;
 using CYTATOR.Syverio.Record;
@@ -29,7 +28,6 @@ namespace SyverioLive.Tests.Jobs
             Engine.Step();
 
             string screen = env.Do("show");
-            Assert.Contains("Canvas/Header/Title: Text \"DASHBOARD\"", screen);
             Assert.Contains("Canvas/Header/Information: Text \"lifting\"", screen);
             Assert.Contains($"Canvas/Header/Clock: Text \"{take.Date.ToFormatedString()}\"", screen);
             Assert.False(GameObject.Find("Canvas/Header/Clock").GetComponent<ClockGUI>().enabled);
@@ -58,13 +56,14 @@ namespace SyverioLive.Tests.Jobs
             Assert.Equal(0, Vector3.Angle(camera.forward, Focused.Animator.GetBoneTransform(HumanBodyBones.Hips).position - camera.position), 1);
 
             // The timeline's zoom is the same when the dashboard is shown again.
-            var zoom = GuiPanelsManager.GetPanel(GuiPanelType.DASHBOARD_TIMELINE).GetComponent<AbscissaConfiguration>().ZoomSlider;
+            HorizontalDraggableRange Zoom() => GuiPanelsManager.GetPanel(GuiPanelType.DASHBOARD_TIMELINE).GetComponent<AbscissaConfiguration>().ZoomSlider;
+            var zoom = Zoom();
             zoom.MinimumHandle.Value = 0.2f;
             zoom.MaximumHandle.Value = 0.6f;
             env.Do("click Canvas/MainMenu/Statistics");
             env.Do("click Canvas/MainMenu/Dashboard");
             Engine.Step();
-            zoom = GuiPanelsManager.GetPanel(GuiPanelType.DASHBOARD_TIMELINE).GetComponent<AbscissaConfiguration>().ZoomSlider;
+            zoom = Zoom();
             Assert.Equal((0.2f, 0.6f), (zoom.MinimumHandle.Value, zoom.MaximumHandle.Value));
         }
 

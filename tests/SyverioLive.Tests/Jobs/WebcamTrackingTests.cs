@@ -20,10 +20,7 @@ namespace SyverioLive.Tests.Jobs
             Start(env, env.MarkerVideo("webcam.mp4", 60, f => f < 20 ? TestEnv.Standing(60) : Enumerable.Empty<(int, int, int, int)>()));
             Engine.Step(19);
 
-            var animator = Focused.Animator;
-            Vector3 forearm = animator.GetBoneTransform(HumanBodyBones.RightHand).position - animator.GetBoneTransform(HumanBodyBones.RightLowerArm).position;
-            // Elbow (122, 101) to wrist (115, 72) in the picture: up and a little to the avatar's right.
-            Assert.Equal(0, Vector3.Distance(new Vector3(7 / 320f, 29 / 240f).normalized, forearm.normalized), 3);
+            Assert.Equal(0, Vector3.Distance(ExpectedForearm(60), RightForearm()), 3);
 
             var screen = MonoBehaviourSingleton<ApplicationView>.Instance.LiveView.CameraRendering;
             var rightArm = Lines(Focused.GetComponent<AvatarDisplay2D>())[3];
