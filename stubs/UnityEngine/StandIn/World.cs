@@ -217,7 +217,9 @@ namespace UnityEngine.StandIn
 
         internal static void Clear()
         {
-            foreach (var go in Roots.ToList()) DestroyNow(go);
+            // Again for objects made while destroying (a singleton asked for in an OnDestroy), a few passes at most.
+            for (int pass = 0; pass < 4 && Roots.Any(); pass++)
+                foreach (var go in Roots.ToList()) DestroyNow(go);
             Objects.Clear();
             Behaviours.Clear();
             s_Coroutines.Clear();

@@ -56,7 +56,9 @@ namespace SyverioLive.Tests.Jobs
             const string record = "click Canvas/LiveView/BottomPanel/Recorder/Recorder(Clone)/Record";
             env.Do("click Canvas/LiveView/CameraStream/Stream");
             Engine.Step(5);
-            env.Do(record);
+            // The capture's file is named alike in every program's temp folder: this one has its own.
+            using (Setting("TMPDIR", env.Folder))
+                env.Do(record);
             Engine.Step(20);
             env.Do(record);
             Engine.Step(5);

@@ -51,7 +51,7 @@ namespace SyverioLive.Tests.Jobs
             Walk(1);
             Assert.Equal(2, analysis.StepNumber);
             float projection = analysis.DistanceProjection;
-            Assert.True(projection >= 1800 * 0.5f / clock.ElapsedMilliseconds);
+            Assert.True(projection >= 1800 * analysis.TotalDistance / clock.Elapsed.TotalMilliseconds);
             env.Do("click " + panel + "Plus");
             Assert.Equal(2 * projection, analysis.DistanceProjection, 3);
             screen = env.Do("show");
