@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using CYTATOR.SyverioLive;
+using CYTATOR.SyverioLive.Mediapipe;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -47,8 +49,19 @@ namespace SyverioLive.Tests
         public void Start(string webcam = null)
         {
             Environment.SetEnvironmentVariable("UNITY_WEBCAM", webcam);
+            PrepareModels();
             MainScene.Load();
             Engine.Step(5);
+        }
+
+        /// <summary>
+        /// MediapipeResourceManager writes the model files once per run into the persistent data path of then (fixed in a
+        /// run of the program, not from test to test): puts them back there.
+        /// </summary>
+        public static void PrepareModels()
+        {
+            foreach (string asset in (string[])typeof(MediapipeResourceManager).GetField("m_DependentAssets", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))
+                MediapipeResourceManager.Instance.PrepareAsset(asset);
         }
 
         /// <summary>Runs a console command (the lines are the answers that dialogs will read) and returns its output.</summary>

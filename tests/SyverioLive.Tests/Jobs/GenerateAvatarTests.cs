@@ -17,7 +17,7 @@ namespace SyverioLive.Tests.Jobs
         public void ReplayingAWebcamTakeAsksWhetherToGenerateThe2DAvatarFirst()
         {
             using var env = new TestEnv();
-            Start(env, env.MarkerVideo("webcam.mp4", 30, f => TestEnv.Standing(2 * f)));
+            env.Start(env.MarkerVideo("webcam.mp4", 30, f => TestEnv.Standing(2 * f)));
             const string record = "click Canvas/LiveView/BottomPanel/Recorder/Recorder(Clone)/Record", box = "click Canvas/Popups/MessageBox(Clone)/";
             env.Do("click Canvas/LiveView/CameraStream/Stream");
             Engine.Step(2);

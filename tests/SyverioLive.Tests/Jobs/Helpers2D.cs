@@ -18,27 +18,10 @@ namespace SyverioLive.Tests.Jobs
 
         public static AbstractTakeStorage Storage => MonoBehaviourSingleton<AbstractTakeStorage>.Instance;
 
-        /// <summary>The program's start, after PrepareModels.</summary>
-        public static void Start(TestEnv env, string webcam = null)
-        {
-            PrepareModels();
-            env.Start(webcam);
-        }
-
-        /// <summary>
-        /// MediapipeResourceManager writes the model files once per run into the persistent data path of then (fixed in a
-        /// run of the program, not from test to test): puts them back there.
-        /// </summary>
-        public static void PrepareModels()
-        {
-            foreach (string asset in (string[])typeof(MediapipeResourceManager).GetField("m_DependentAssets", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))
-                MediapipeResourceManager.Instance.PrepareAsset(asset);
-        }
-
         /// <summary>Starts, imports a marker video (the right wrist lifted by 3 pixels a frame) and waits for its take.</summary>
         public static ITake ImportTake(TestEnv env, int frames = 20)
         {
-            Start(env);
+            env.Start();
             string video = env.MarkerVideo("lifting.mp4", frames, f => TestEnv.Standing(3 * f));
             env.Do("click Canvas/MainMenu/Project");
             Engine.Step();

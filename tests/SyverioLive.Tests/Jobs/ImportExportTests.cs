@@ -17,7 +17,7 @@ namespace SyverioLive.Tests.Jobs
         public void ImportingAVideoAnalysesItFrameByFrameIntoANewTakeThenGivesTheTrackerBack()
         {
             using var env = new TestEnv();
-            Start(env);
+            env.Start();
             // A person lifting the right wrist by 3 pixels a frame, the left hand seen from frame 10, nobody in frame 19.
             string video = env.MarkerVideo("lifting.mp4", 20, f => f == 19 ? new (int, int, int, int)[0]
                 : TestEnv.Standing(3 * f).Append((f < 10 ? 0 : 3, 0, 200, 150)));

@@ -17,7 +17,7 @@ namespace SyverioLive.Tests.Jobs
         {
             using var env = new TestEnv();
             // 20 frames of a person whose right wrist is raised above the elbow, then 40 frames without anybody.
-            Start(env, env.MarkerVideo("webcam.mp4", 60, f => f < 20 ? TestEnv.Standing(60) : Enumerable.Empty<(int, int, int, int)>()));
+            env.Start(env.MarkerVideo("webcam.mp4", 60, f => f < 20 ? TestEnv.Standing(60) : Enumerable.Empty<(int, int, int, int)>()));
             Engine.Step(19);
 
             Assert.Equal(0, Vector3.Distance(ExpectedForearm(60), RightForearm()), 3);
