@@ -2,21 +2,18 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using CYTATOR.Syverio.Common;
-using CYTATOR.Syverio.Ergo;
 using CYTATOR.Syverio.Storage;
 using CYTATOR.Syverio.Tools;
 using CYTATOR.SyverioLive.Mediapipe;
 using UnityEngine;
 using UnityEngine.StandIn;
+using static SyverioLive.Tests.Jobs.TakeSteps;
 
 namespace SyverioLive.Tests.Jobs
 {
     static class Helpers2D
     {
         public const string Takes = "Canvas/ProjectView/Takes/TakesManager(Clone)";
-
-        public static AbstractTakeStorage Storage => MonoBehaviourSingleton<AbstractTakeStorage>.Instance;
 
         /// <summary>Starts, imports a marker video (the right wrist lifted by 3 pixels a frame) and waits for its take.</summary>
         public static ITake ImportTake(TestEnv env, int frames = 20)
@@ -29,8 +26,6 @@ namespace SyverioLive.Tests.Jobs
             Engine.Step(frames + 2);
             return Storage.GetTakes().Last();
         }
-
-        public static SyverioAvatar Focused => MonoBehaviourSingleton<ErgoController>.Instance.FocusedAvatar;
 
         /// <summary>The body lines of a 2D skeleton: torso, right leg, left leg, right arm, left arm.</summary>
         public static List<VectorLine> Lines(AvatarDisplay2D display)

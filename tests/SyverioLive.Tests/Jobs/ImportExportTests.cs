@@ -8,6 +8,7 @@ using CYTATOR.SyverioLive.Mediapipe;
 using UnityEngine.StandIn;
 using Xunit;
 using static SyverioLive.Tests.Jobs.Helpers2D;
+using static SyverioLive.Tests.Jobs.TakeSteps;
 
 namespace SyverioLive.Tests.Jobs
 {

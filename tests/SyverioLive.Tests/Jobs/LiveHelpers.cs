@@ -1,10 +1,9 @@
 using System;
 using System.IO;
 using System.Text.RegularExpressions;
-using CYTATOR.Syverio.Common;
-using CYTATOR.Syverio.Ergo;
 using UnityEngine;
 using UnityEngine.StandIn;
+using static SyverioLive.Tests.Jobs.TakeSteps;
 
 namespace SyverioLive.Tests.Jobs
 {
@@ -12,8 +11,6 @@ namespace SyverioLive.Tests.Jobs
     static class Live
     {
         public const string Devices = "Canvas/Popups/DeviceManager(Clone)/";
-
-        public static SyverioAvatar Focused => MonoBehaviourSingleton<ErgoController>.Instance.FocusedAvatar;
 
         public static Transform Bone(HumanBodyBones bone) => Focused.Animator.GetBoneTransform(bone);
 
@@ -65,17 +62,6 @@ namespace SyverioLive.Tests.Jobs
             env.Do("click Canvas/MainMenu/Project");
             Engine.Step(2);
             return Regex.Match(env.Do("show"), @"TakesManager\(Clone\)/Takes/([^/]+)/Replay:").Groups[1].Value;
-        }
-
-        /// <summary>Replays a take from the project view's takes list, without generating its 2D avatar.</summary>
-        public static void Replay(TestEnv env, string take)
-        {
-            env.Do("click Canvas/MainMenu/Project");
-            Engine.Step(2);
-            env.Do($"click Canvas/ProjectView/Takes/TakesManager(Clone)/Takes/{take}/Replay");
-            Engine.Step(2);
-            env.Do("click Canvas/Popups/MessageBox(Clone)/Third");
-            Engine.Step(5);
         }
     }
 }

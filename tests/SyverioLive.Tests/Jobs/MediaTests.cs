@@ -7,6 +7,7 @@ using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 using static SyverioLive.Tests.Jobs.Live;
+using static SyverioLive.Tests.Jobs.TakeSteps;
 
 namespace SyverioLive.Tests.Jobs
 {

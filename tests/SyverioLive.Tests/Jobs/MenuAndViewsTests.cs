@@ -31,7 +31,7 @@ namespace SyverioLive.Tests.Jobs
             Shown("Project");
             env.Do("click Canvas/MainMenu/Live");
             Shown("Live");
-            Replay(env, take);
+            Replay(env, take.Name);
             Shown("Dashboard");
             env.Do("click Canvas/MainMenu/Statistics");
             Shown("Statistics");
@@ -48,9 +48,9 @@ namespace SyverioLive.Tests.Jobs
             env.Do("click Canvas/MainMenu/Project");
             env.Do("click " + Box + "Third");
             Shown("Project");
-            Assert.Null(Takes.OpenedTake);
+            Assert.Null(Manager.OpenedTake);
             Assert.False(File.Exists(data));
-            Replay(env, take);
+            Replay(env, take.Name);
             ChooseChecklist(env);
             env.Do("click Canvas/MainMenu/Live");
             env.Do("click " + Box + "Validate");
@@ -94,7 +94,7 @@ namespace SyverioLive.Tests.Jobs
             env.Do($"click {T}{take.Name}/Replay");
             env.Do("click " + Box + "Third");
             Shown("Dashboard");
-            Assert.Equal(take.ID, Takes.OpenedTake.StorageTake.ID);
+            Assert.Equal(take.ID, Manager.OpenedTake.StorageTake.ID);
         }
 
         [Fact]
@@ -168,7 +168,7 @@ namespace SyverioLive.Tests.Jobs
             string Title() => GameObject.Find("Canvas/Header/Title").GetComponent<Text>().text;
             var clock = GameObject.Find("Canvas/Header/Clock").GetComponent<ClockGUI>();
             Assert.Equal("LIVE", Title());
-            Replay(env, take);
+            Replay(env, take.Name);
             Assert.Equal("DASHBOARD", Title());
             Assert.Contains($"Canvas/Header/Information: Text \"{take.Name}\"", env.Do("show"));
             Assert.Equal(take.Date.ToFormatedString(), clock.GetComponent<Text>().text);

@@ -45,7 +45,7 @@ namespace SyverioLive.Tests.Jobs
             Assert.False(media.StreamingWebcam);
 
             env.Do("click " + RecordButton);
-            Assert.False(Takes.Recorder.Recording);
+            Assert.False(Manager.Recorder.Recording);
             Assert.Contains("Click on the 'MOVIE CAPTURE' button", env.Do("show"));
             env.Do("click " + Box + "Validate");
             Assert.True(media.StreamingWebcam);

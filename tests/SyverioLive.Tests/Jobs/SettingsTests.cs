@@ -65,7 +65,7 @@ namespace SyverioLive.Tests.Jobs
         {
             using var env = new TestEnv();
             var take = StartAndRecord(env);
-            Replay(env, take);
+            Replay(env, take.Name);
             ChooseChecklist(env, "<cognitive/>");
             string environmental = Path.Combine(env.Folder, "environmental.xml");
             File.WriteAllText(environmental, "<environmental/>");
@@ -78,9 +78,9 @@ namespace SyverioLive.Tests.Jobs
             Assert.Equal("<environmental/>", File.ReadAllText(checklists + "/environmental.xml"));
             Assert.Contains($"Preferences(Clone)/CognitivePath: Text \"{checklists}/cognitive.xml\"", screen);
             Assert.Contains($"Preferences(Clone)/EnvironmentalPath: Text \"{checklists}/environmental.xml\"", screen);
-            Assert.Equal("<cognitive/>", Takes.OpenedTake.Data.CognitiveChecklist);
-            Assert.Equal("<environmental/>", Takes.OpenedTake.Data.EnvironmentalChecklist);
-            Assert.True(Takes.IsDirty);
+            Assert.Equal("<cognitive/>", Manager.OpenedTake.Data.CognitiveChecklist);
+            Assert.Equal("<environmental/>", Manager.OpenedTake.Data.EnvironmentalChecklist);
+            Assert.True(Manager.IsDirty);
         }
 
         [Fact]
@@ -88,7 +88,7 @@ namespace SyverioLive.Tests.Jobs
         {
             using var env = new TestEnv();
             var take = StartAndRecord(env);
-            Replay(env, take);
+            Replay(env, take.Name);
             ChooseChecklist(env);
             env.Do("click Canvas/Header/Minimize");
             Assert.Contains(env.Log, l => l.StartsWith("Exception: DllNotFoundException") && l.Contains("user32"));

@@ -10,6 +10,7 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 using static SyverioLive.Tests.Jobs.Helpers2D;
+using static SyverioLive.Tests.Jobs.TakeSteps;
 
 namespace SyverioLive.Tests.Jobs
 {

@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using CYTATOR.Syverio.Common;
+using CYTATOR.Syverio.Ergo;
 using CYTATOR.Syverio.Record;
 using CYTATOR.Syverio.Storage;
 using UnityEngine;
@@ -13,8 +14,9 @@ namespace SyverioLive.Tests.Jobs
     {
         public const string RecordButton = "Canvas/LiveView/BottomPanel/Recorder/Recorder(Clone)/Record", Box = "Canvas/Popups/MessageBox(Clone)/";
 
-        public static TakeManager Takes => MonoBehaviourSingleton<TakeManager>.Instance;
+        public static TakeManager Manager => MonoBehaviourSingleton<TakeManager>.Instance;
         public static AbstractTakeStorage Storage => MonoBehaviourSingleton<AbstractTakeStorage>.Instance;
+        public static SyverioAvatar Focused => MonoBehaviourSingleton<ErgoController>.Instance.FocusedAvatar;
 
         public static bool Active(string path) => GameObject.Find(path) != null;
 
@@ -29,13 +31,14 @@ namespace SyverioLive.Tests.Jobs
         }
 
         /// <summary>Replays a take from the project view, without generating its 2D avatar ("No").</summary>
-        public static void Replay(TestEnv env, ITake take)
+        public static void Replay(TestEnv env, string take)
         {
             env.Do("click Canvas/MainMenu/Project");
-            Engine.Step();
-            env.Do($"click Canvas/ProjectView/Takes/TakesManager(Clone)/Takes/{take.Name}/Replay");
-            env.Do("click " + Box + "Third");
             Engine.Step(2);
+            env.Do($"click Canvas/ProjectView/Takes/TakesManager(Clone)/Takes/{take}/Replay");
+            Engine.Step(2);
+            env.Do("click " + Box + "Third");
+            Engine.Step(5);
         }
 
         /// <summary>Settings, preferences, then a cognitive checklist chosen: the opened take's data changes.</summary>

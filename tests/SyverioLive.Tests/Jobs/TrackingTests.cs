@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 using static SyverioLive.Tests.Jobs.Live;
+using static SyverioLive.Tests.Jobs.TakeSteps;
 
 namespace SyverioLive.Tests.Jobs
 {

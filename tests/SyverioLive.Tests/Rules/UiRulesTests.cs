@@ -24,7 +24,7 @@ namespace SyverioLive.Tests.Rules
         {
             using var env = new TestEnv();
             var take = StartAndRecord(env);
-            Replay(env, take);
+            Replay(env, take.Name);
             ChooseChecklist(env);
             env.Do("click Canvas/Header/Quit");
             env.Do("click " + Box + "Refuse");
@@ -36,7 +36,7 @@ namespace SyverioLive.Tests.Rules
             Engine.Reset();
             MainScene.Load();
             Engine.Step();
-            Replay(env, take);
+            Replay(env, take.Name);
             env.Do("click Canvas/Header/Quit");
             Engine.Step();
             Assert.True(Engine.HasQuit);
