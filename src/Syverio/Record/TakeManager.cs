@@ -134,13 +134,14 @@ namespace CYTATOR.Syverio.Record
         {
             if (OpenedTake == null)
                 return;
-            OpenedTake = null;
             Replayer.Close();
             if (MonoBehaviourSingleton<MediaPlatform>.Exists)
                 MonoBehaviourSingleton<MediaPlatform>.Instance.Stop();
             var trackingManager = MonoBehaviourSingleton<TrackingManager>.Instance;
             bool live = m_TrackingBeforeReplay != TrackingSystem.NONE && m_TrackingBeforeReplay != TrackingSystem.SYVERIO;
+            // The take stays open until the live tracker is back: the views that this shows still read it.
             trackingManager.LoadFocusedTracker(live ? m_TrackingBeforeReplay : trackingManager.DefaultTrackingSystem);
+            OpenedTake = null;
             OnTakeUnloaded?.Invoke();
         }
 

@@ -27,8 +27,8 @@ namespace CYTATOR.Syverio.Tracker
 
             // The solution is destroyed before its image source so it does not keep reading from a
             // removed source.
-            Destroy(m_HolisticSolution);
-            Destroy(gameObject.GetComponent<T>());
+            DestroyImmediate(m_HolisticSolution);
+            DestroyImmediate(gameObject.GetComponent<T>());
         }
 
         public override void Reconnect()

@@ -43,6 +43,15 @@ namespace SyverioLive.Tests.Jobs
             Assert.Equal(Enumerable.Range(0, 20).Select(f => f < 19 ? 3 * f - 133 : 0f), pose.Select(frame => (float)System.Math.Round(frame[5].y * 240, 3)));
             Assert.Equal(Enumerable.Range(0, 20).Select(f => f < 10 ? 0 : 21), landmarks.leftHandLandmarksContainers.Select(hand => hand.landmarks?.Length ?? 0));
             Assert.Equal(new UnityEngine.Vector3(-201 / 320f, -151 / 240f, 0).ToString("F4"), pose[10][4].ToString("F4"));
+
+            // A file that is no movie fails to import; a movie imported after it still becomes a take.
+            string notes = Path.Combine(env.Folder, "notes.txt");
+            File.WriteAllText(notes, "no movie");
+            env.Do($"click {Takes}/Import", notes);
+            Engine.Step(2);
+            env.Do($"click {Takes}/Import", video);
+            Engine.Step(22);
+            Assert.Equal(2, Storage.GetTakes().Count());
         }
 
         [Fact]

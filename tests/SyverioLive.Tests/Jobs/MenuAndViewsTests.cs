@@ -89,8 +89,13 @@ namespace SyverioLive.Tests.Jobs
 
             env.Do($"click {P}Projects/Default project");
             Engine.Step();
+            // Clicking the current project again keeps its toggle on.
+            env.Do($"click {P}Projects/Default project");
+            Engine.Step();
             Assert.Equal("Default project", Storage.CurrentProject.Name);
-            Assert.Contains($"{T}{take.Name}/Text: Text \"{take.Name}\"", env.Do("show"));
+            screen = env.Do("show");
+            Assert.Contains($"{P}Projects/Default project: Image, Toggle on", screen);
+            Assert.Contains($"{T}{take.Name}/Text: Text \"{take.Name}\"", screen);
             env.Do($"click {T}{take.Name}/Replay");
             env.Do("click " + Box + "Third");
             Shown("Dashboard");

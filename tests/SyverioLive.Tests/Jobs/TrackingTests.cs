@@ -4,6 +4,7 @@ using CYTATOR.Syverio.Tracker;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
+using static SyverioLive.Tests.Jobs.Helpers2D;
 using static SyverioLive.Tests.Jobs.Live;
 using static SyverioLive.Tests.Jobs.TakeSteps;
 
@@ -15,13 +16,20 @@ namespace SyverioLive.Tests.Jobs
         public void DeviceManagerTogglesLoadTheTrackersAndFollowTheFocusedAvatar()
         {
             using var env = new TestEnv();
-            env.Start();
+            env.Start(env.MarkerVideo("webcam.mp4", 60, f => TestEnv.Standing(60)));
             OpenDevices(env);
             string screen = env.Do("show");
             Assert.Contains(Devices + "Webcam: Image, Toggle on", screen);
             Assert.Contains(Devices + "Neuron: Image, Toggle off", screen);
             Assert.DoesNotContain(Devices + "MocapFile:", screen);
             Assert.DoesNotContain(Devices + "None:", screen);
+
+            // The loaded tracker's toggle stays on when clicked; the webcam tracking goes on after Reconnect.
+            env.Do("click " + Devices + "Webcam");
+            env.Do("click " + Devices + "Reconnect");
+            Engine.Step(10);
+            Assert.Contains(Devices + "Webcam: Image, Toggle on", env.Do("show"));
+            Assert.Equal(0, Vector3.Distance(ExpectedForearm(60), RightForearm()), 3);
             env.Do("click " + Devices + "Close");
             Engine.Step(2);
 
@@ -66,24 +74,33 @@ namespace SyverioLive.Tests.Jobs
         }
 
         [Fact]
-        public void DashboardMediaPanelShowsOnlyForVideoTrackingAndForATakeRecordedByWebcam()
+        public void DashboardMediaPanelShowsOnlyForVideoTrackingAndForAReplayedTakeItsOwnTracking()
         {
             using var env = new TestEnv();
             env.Start(env.MarkerVideo("webcam.mp4", 10, f => TestEnv.Standing()));
             var panel = GameObject.Find("Canvas").transform.Find("DashboardView/MediaPanel").gameObject;
-            string take = RecordTake(env);
             Assert.True(panel.activeSelf);
+            OpenDevices(env);
+            env.Do("click " + Devices + "Neuron");
+            Assert.False(panel.activeSelf);
+            env.Do("click " + Devices + "Close");
+            string take = RecordTake(env);
 
             env.Do("click Canvas/MainMenu/Live");
             Engine.Step(2);
             OpenDevices(env);
-            env.Do("click " + Devices + "Neuron");
-            Assert.False(panel.activeSelf);
-
+            env.Do("click " + Devices + "Webcam");
+            Assert.True(panel.activeSelf);
             env.Do("click " + Devices + "Close");
             Replay(env, take);
             Assert.Equal(TrackingSystem.SYVERIO, TrackingManager.GetTrackerType(Focused));
+            Assert.False(panel.activeSelf);
+
+            // Leaving the replay gives the webcam tracker back, whose view shows without the take.
+            env.Do("click Canvas/MainMenu/Live");
+            Engine.Step(2);
             Assert.True(panel.activeSelf);
+            Assert.DoesNotContain(env.Log, l => l.Contains("Exception"));
         }
     }
 }
