@@ -77,23 +77,23 @@ namespace SyverioLive.Tests
 
         /// <summary>
         /// Writes a lossless marker video (DESIGN.md): each frame's 2x2 markers, given as (stream, index, x, y) in
-        /// pixels from the top left, on a grey 320x240 picture.
+        /// pixels from the top left, on a grey picture of width x height.
         /// </summary>
-        public string MarkerVideo(string name, int frames, Func<int, IEnumerable<(int stream, int index, int x, int y)>> markers)
+        public string MarkerVideo(string name, int frames, Func<int, IEnumerable<(int stream, int index, int x, int y)>> markers, int width = 320, int height = 240)
         {
             string path = Path.Combine(Folder, name);
-            var start = new ProcessStartInfo("ffmpeg", $"-v error -y -f rawvideo -pix_fmt rgba -s 320x240 -r 30 -i - -c:v libx264rgb -qp 0 \"{path}\"") { RedirectStandardInput = true };
+            var start = new ProcessStartInfo("ffmpeg", $"-v error -y -f rawvideo -pix_fmt rgba -s {width}x{height} -r 30 -i - -c:v libx264rgb -qp 0 \"{path}\"") { RedirectStandardInput = true };
             using (var ffmpeg = Process.Start(start))
             {
                 for (int f = 0; f < frames; f++)
                 {
-                    var pixels = new byte[320 * 240 * 4];
+                    var pixels = new byte[width * height * 4];
                     for (int i = 0; i < pixels.Length; i++) pixels[i] = (byte)(i % 4 == 3 ? 255 : 40);
                     foreach (var (stream, index, x, y) in markers(f))
                         for (int dy = 0; dy < 2; dy++)
                             for (int dx = 0; dx < 2; dx++)
                             {
-                                int at = ((y + dy) * 320 + x + dx) * 4;
+                                int at = ((y + dy) * width + x + dx) * 4;
                                 pixels[at] = (byte)(index % 256); pixels[at + 1] = (byte)(16 * stream + index / 256); pixels[at + 2] = 254;
                             }
                     ffmpeg.StandardInput.BaseStream.Write(pixels, 0, pixels.Length);

@@ -134,10 +134,10 @@ namespace SyverioLive.Tests.Jobs
         public void WebcamStreamToggleFlipsAndWebcamDropdown()
         {
             using var env = new TestEnv();
-            env.Start(env.MarkerVideo("webcam.mp4", 10, f => TestEnv.Standing()));
+            env.Start(env.MarkerVideo("webcam.mp4", 10, f => TestEnv.Standing()) + ":" + env.MarkerVideo("side.mp4", 10, f => new (int, int, int, int)[0], 160, 120));
             const string S = "Canvas/LiveView/CameraStream/", W = "Canvas/LiveView/BottomPanel/Recorder/Recorder(Clone)/Webcam";
             var media = MonoBehaviourSingleton<MediaPlatform>.Instance;
-            Assert.Contains(W + ": Image, Dropdown 0 \"webcam\" of [\"webcam\"]", env.Do("show"));
+            Assert.Contains(W + ": Image, Dropdown 0 \"webcam\" of [\"webcam\", \"side\"]", env.Do("show"));
             Assert.Equal("webcam", UserSession.Instance.PreferredWebcam);
 
             // Off, then on (the webcam tracker's stream is already there at the start).
@@ -150,12 +150,13 @@ namespace SyverioLive.Tests.Jobs
             env.Do($"click {S}LivePanel/FlipVertical");
             Assert.Equal(new Rect(1, 1, -1, -1), GameObject.Find(S + "Screen").GetComponent<RawImage>().uvRect);
 
-            // A second device (only one exists here): choosing it, then the webcam again, reopens the stream each time.
-            GameObject.Find(W).GetComponent<Dropdown>().options.Add(new Dropdown.OptionData("other"));
+            // Choosing the second webcam, then the first again, reopens the stream each time with that file's frames.
             env.Do($"select {W} 1");
-            Assert.Equal("other", ((WebcamPlayer)media.Player).WebCamTexture.deviceName);
+            Engine.Step();
+            Assert.Contains(S + "Screen: RawImage 160x120", env.Do("show"));
             env.Do($"select {W} 0");
-            Assert.True(media.StreamingWebcam);
+            Engine.Step();
+            Assert.Contains(S + "Screen: RawImage 320x240", env.Do("show"));
             Assert.Equal("webcam", UserSession.Instance.PreferredWebcam);
 
             Environment.SetEnvironmentVariable("UNITY_WEBCAM", null);

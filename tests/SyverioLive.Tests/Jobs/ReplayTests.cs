@@ -82,6 +82,18 @@ namespace SyverioLive.Tests.Jobs
             Engine.Step();
             Assert.Equal(new[] { "GamePanel", "MediaPanel" }, Directory.GetFiles(folder, "*.png").Select(f => Path.GetFileName(f).Split('-')[0]).OrderBy(n => n));
 
+            // The media panel's PNG shows the video's nose marker (160, 36) where its screen puts it; the game panel's differs.
+            var shots = Directory.GetFiles(folder, "*.png").OrderBy(f => f).Select(File.ReadAllBytes).ToArray();
+            var png = new Texture2D(1, 1);
+            png.LoadImage(shots[1]);
+            var media = (RectTransform)GameObject.Find("Canvas/DashboardView/MediaPanel/Screen").transform;
+            Vector3[] panel = new Vector3[4], screen = new Vector3[4];
+            ((RectTransform)media.parent).GetWorldCorners(panel);
+            media.GetWorldCorners(screen);
+            var at = (Vector2)(screen[1] - panel[0]) + OnScreen(160, 36, media);
+            Assert.Equal(new Color32(0, 16, 254, 255), (Color32)png.GetPixel((int)at.x, (int)at.y));
+            Assert.NotEqual(shots[0], shots[1]);
+
             // Cancelled, then a folder that cannot be made: one error each.
             env.Do(Controls + "Snapshot", "");
             env.Do(Controls + "Snapshot", Path.Combine(file, "shots"));
