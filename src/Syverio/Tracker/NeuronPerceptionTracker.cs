@@ -55,7 +55,7 @@ namespace CYTATOR.Syverio.Tracker
         {
             // Unlike the Mediapipe trackers, this restarts the sensor connection without unloading
             // the avatar.
-            NeuronController.Reconnect();
+            if (NeuronController) NeuronController.Reconnect();
         }
 
         protected override void OnEnable()
@@ -63,13 +63,13 @@ namespace CYTATOR.Syverio.Tracker
             base.OnEnable();
             // The driver's enabled state follows this tracker's, so disabling the tracker pauses
             // sensor updates.
-            NeuronController.enabled = true;
+            if (NeuronController) NeuronController.enabled = true;
         }
 
         protected override void OnDisable()
         {
             base.OnDisable();
-            NeuronController.enabled = false;
+            if (NeuronController) NeuronController.enabled = false;
         }
     }
 }

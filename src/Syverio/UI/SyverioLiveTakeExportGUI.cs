@@ -28,7 +28,7 @@ namespace CYTATOR.Syverio.UI
 
         protected override void Import(string filePath)
         {
-            if (Path.GetExtension(filePath) != ".syverio")
+            if (!Path.GetExtension(filePath).Equals(".syverio", System.StringComparison.OrdinalIgnoreCase))
             {
                 var avatar = MonoBehaviourSingleton<ErgoController>.Instance.FocusedAvatar;
                 // Remembered so the avatar returns to its earlier tracker once the video has

@@ -1,11 +1,8 @@
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Threading;
-using CYTATOR.Syverio.Devices.Empatica;
 using CYTATOR.Syverio.Tracker;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -56,30 +53,16 @@ namespace SyverioLive.Tests.Jobs
         [Fact]
         public void EmpaticaControllerLogsTheWristbandsStreamedData()
         {
-            Process server = null;
-            try
-            {
-                using var env = new TestEnv();
-                string samples = Path.Combine(env.Folder, "samples.txt");
-                File.WriteAllLines(samples, new[] { "E4_Temperature 10.0 33.25", "E4_Gsr 10.1 0.5", "E4_Hr 10.2 72.5" });
-                string bin = Path.Combine(Repo, "stubs", "bin");
-                // On Linux the client gives up when the server is not listening yet: the server is started first.
-                var start = new ProcessStartInfo(Path.Combine(bin, "EmpaticaBLEServer.exe"), $"KEY 127.0.0.1 {EmpaticaWatchController.SERVER_PORT}");
-                start.Environment["EMPATICA_SAMPLES"] = samples;
-                server = Process.Start(start);
-                Assert.True(SpinWait.SpinUntil(() => IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpListeners()
-                    .Any(e => e.Port == EmpaticaWatchController.SERVER_PORT), 5000));
-                using (Setting("PATH", bin + ":" + System.Environment.GetEnvironmentVariable("PATH")))
-                    env.Start();
+            using var env = new TestEnv();
+            string samples = Path.Combine(env.Folder, "samples.txt");
+            File.WriteAllLines(samples, new[] { "E4_Temperature 10.0 33.25", "E4_Gsr 10.1 0.5", "E4_Hr 10.2 72.5" });
+            // The controller starts the server itself; its client tries again until the server listens.
+            using (Setting("EMPATICA_SAMPLES", samples))
+            using (Setting("PATH", Path.Combine(Repo, "stubs", "bin") + ":" + System.Environment.GetEnvironmentVariable("PATH")))
+                env.Start();
 
-                string[] expected = { "Log: TMP[10]: 33.25", "Log: GSR[10.1]: 0.5", "Log: HR[10.2]: 72.5" };
-                Assert.True(SpinWait.SpinUntil(() => { lock (env.Log) return expected.All(env.Log.Contains); }, 10000));
-            }
-            finally
-            {
-                // Once the program has stopped its client (a server gone while streaming overflows the client's stack).
-                if (server != null && !server.HasExited) server.Kill();
-            }
+            string[] expected = { "Log: TMP[10]: 33.25", "Log: GSR[10.1]: 0.5", "Log: HR[10.2]: 72.5" };
+            Assert.True(SpinWait.SpinUntil(() => { lock (env.Log) return expected.All(env.Log.Contains); }, 10000));
         }
     }
 }

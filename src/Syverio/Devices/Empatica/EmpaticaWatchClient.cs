@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -183,8 +184,10 @@ namespace CYTATOR.Syverio.Devices.Empatica
         /// </summary>
         public void StartClient()
         {
-            if (!running)
+            if (!running && !thread.IsAlive)
             {
+                // A thread runs only once: each start gets a new worker.
+                thread = new Thread(ClientWorker);
                 thread.Start();
             }
         }
@@ -309,7 +312,7 @@ namespace CYTATOR.Syverio.Devices.Empatica
             }
             catch (SocketException)
             {
-                HandleServerClosedException();
+                // Refused, as when the server is not listening yet: the worker's connection timeout tries again.
             }
             catch (Exception exception)
             {
@@ -410,9 +413,10 @@ namespace CYTATOR.Syverio.Devices.Empatica
             {
                 SendMessage(GetSubscriptionCommand(StreamingDataType.Temperature));
             }
+            // Streaming before the receive starts, so that data already sent keeps it receiving.
+            deviceStreaming = true;
             Receive();
 
-            deviceStreaming = true;
             StreamingDone.WaitOne();
         }
 
@@ -465,16 +469,30 @@ namespace CYTATOR.Syverio.Devices.Empatica
                 {
                     messageData.Message.Append(Encoding.ASCII.GetString(messageData.Buffer, 0, bytesRead));
                 }
+                else
+                {
+                    // The server has closed the connection.
+                    HandleServerClosedException();
+                    return;
+                }
 
                 string[] messages = messageData.Messages;
+                // A last message not yet ended by a new line waits for its rest in the next read.
+                bool lastMessageEnded = messageData.Message.ToString().EndsWith(Environment.NewLine, StringComparison.Ordinal);
                 messageData.Message.Clear();
+                if (!lastMessageEnded)
+                {
+                    messageData.Message.Append(messages[messages.Length - 1]);
+                    Array.Resize(ref messages, messages.Length - 1);
+                }
 
                 foreach (string message in messages)
                 {
                     ProcessMessage(message);
                 }
 
-                if (deviceStreaming)
+                // Before streaming, receiving goes on until the response has come.
+                if (deviceStreaming || !ReceiveDone.WaitOne(0))
                 {
                     socket.BeginReceive(messageData.Buffer, 0, MessageData.BUFFER_SIZE, SocketFlags.None, new AsyncCallback(ReceiveCallback), messageData);
                 }
@@ -524,18 +542,18 @@ namespace CYTATOR.Syverio.Devices.Empatica
                         if (dataType == StreamingDataType.Acc)
                         {
                             OnAccDataReceived?.Invoke(
-                                double.Parse(splitString[1]),
-                                int.Parse(splitString[2]),
-                                int.Parse(splitString[3]),
-                                int.Parse(splitString[4])
+                                double.Parse(splitString[1], CultureInfo.InvariantCulture),
+                                int.Parse(splitString[2], CultureInfo.InvariantCulture),
+                                int.Parse(splitString[3], CultureInfo.InvariantCulture),
+                                int.Parse(splitString[4], CultureInfo.InvariantCulture)
                                 );                            
                         }
                         else
                         {
                             InvokeStandardEvent(
                                 dataType,
-                                double.Parse(splitString[1]),
-                                double.Parse(splitString[2])
+                                double.Parse(splitString[1], CultureInfo.InvariantCulture),
+                                double.Parse(splitString[2], CultureInfo.InvariantCulture)
                                 );
                         }
                         return;

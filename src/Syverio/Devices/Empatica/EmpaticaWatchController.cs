@@ -108,6 +108,7 @@ namespace CYTATOR.Syverio.Devices.Empatica
                 {
                     StopProcess(serverProcess);
                 }
+                server.Dispose();
                 server = null;
             }
         }
