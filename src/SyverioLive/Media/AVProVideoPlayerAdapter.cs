@@ -87,6 +87,8 @@ namespace CYTATOR.SyverioLive.Media
         {
             ResetState();
             Player.Stop();
+            // A stopped adapter is done with: the shared player's next video is another adapter's.
+            Player.Events.RemoveListener(OnMediaPlayerEvent);
         }
         public override void SetPlaybackSpeed(float speed) => Player.PlaybackRate = speed;
 

@@ -4,6 +4,7 @@ using CYTATOR.Syverio.Record;
 using CYTATOR.Syverio.Storage;
 using CYTATOR.Syverio;
 using RenderHeads.Media.AVProMovieCapture;
+using System.Collections;
 using System.IO;
 using UnityEngine;
 
@@ -69,10 +70,19 @@ namespace CYTATOR.SyverioLive.Media
                 // folder.
                 var videoName = Path.ChangeExtension($"Video-{take.Date.ToFormatedFileName()}", "mp4");
                 m_Recorder.Stop(take.TakeFile(videoName));
-                // Duration and Weight are read just after Stop, before the asynchronous file
-                // completion, so they may not reflect this file yet.
-                MonoBehaviourSingleton<AbstractTakeStorage>.Instance.InsertVideo(take.ID, m_Recorder.Duration, m_Recorder.Weight, videoName);
+                StartCoroutine(InsertVideoWhenWritten(take, videoName));
             }
+        }
+
+        /// <summary>
+        /// The recorder completes the file after Stop and moves it into the take's folder: only then
+        /// do Duration and Weight describe this video.
+        /// </summary>
+        private IEnumerator InsertVideoWhenWritten(ITake take, string videoName)
+        {
+            while (!File.Exists(take.TakeFile(videoName)))
+                yield return null;
+            MonoBehaviourSingleton<AbstractTakeStorage>.Instance.InsertVideo(take.ID, m_Recorder.Duration, m_Recorder.Weight, videoName);
         }
 
         /// <summary>

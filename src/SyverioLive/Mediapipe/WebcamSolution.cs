@@ -104,19 +104,22 @@ namespace CYTATOR.SyverioLive.Mediapipe
             if (m_NumberOfDetectionTimeouts < DETECTION_TIMEOUTS_LIMIT)
             {
                 m_AvatarDisplay2D.UpdateColors(GetComponent<CYTATOR.Syverio.Ergo.SyverioAvatar>().Assessment.ColorLevels);
-                // if hands detected we update the wrist position with hands pipeline
-                if (m_LeftHandLandmarks != null)
+                // if hands detected we update the wrist position with hands pipeline; read once, as
+                // the graph's thread may clear them meanwhile
+                var leftHandLandmarks = m_LeftHandLandmarks;
+                var rightHandLandmarks = m_RightHandLandmarks;
+                if (leftHandLandmarks != null)
                 {
-                    m_PoseLandmarks[(int) PoseLandmark.LEFT_WRIST] = m_LeftHandLandmarks[0];
+                    m_PoseLandmarks[(int) PoseLandmark.LEFT_WRIST] = leftHandLandmarks[0];
                 }
 
-                if (m_RightHandLandmarks != null)
+                if (rightHandLandmarks != null)
                 {
-                    m_PoseLandmarks[(int) PoseLandmark.RIGHT_WRIST] = m_RightHandLandmarks[0];
+                    m_PoseLandmarks[(int) PoseLandmark.RIGHT_WRIST] = rightHandLandmarks[0];
                 }
 
                 m_AvatarRotationProcessing.ProcessAvatarRotation(m_PoseLandmarks);
-                m_AvatarDisplay2D.Draw(m_PoseLandmarks, m_LeftHandLandmarks, m_RightHandLandmarks);
+                m_AvatarDisplay2D.Draw(m_PoseLandmarks, leftHandLandmarks, rightHandLandmarks);
             }
             else
             {

@@ -192,6 +192,10 @@ namespace CYTATOR.SyverioLive.Tools
         /// Graduation texts
         /// </summary>
         private List<Text> graduations;
+        /// <summary>
+        /// Number of graduations labelled, so the labels are set again only when Grad changes
+        /// </summary>
+        private uint labelledGraduations;
         #endregion
 
         #region Unity Methods
@@ -355,8 +359,9 @@ namespace CYTATOR.SyverioLive.Tools
                     lineArc.MakeArc(transform.position, upOrigin, Radius, Radius, angle + offset, offset);
                 }
 
-                // One radius at the offset start and one at the magnitude of the angle.
-                VectorLine.SetLine3D(lineArc.color, Trace, transform.position, lineArc.GetPoint3D(offset));
+                // One radius at each end of the arc: at its start, and at its end (the angle's magnitude
+                // lies past the arc's length).
+                VectorLine.SetLine3D(lineArc.color, Trace, transform.position, lineArc.GetPoint3D(0));
                 VectorLine.SetLine3D(lineArc.color, Trace, transform.position, lineArc.GetPoint3D(Mathf.Abs(angle)));
 
                 // "N" gives two decimals with culture group separators, e.g. 37.5 shows as
@@ -390,8 +395,9 @@ namespace CYTATOR.SyverioLive.Tools
             {
                 // Integer division: Grad 30 gives 12, while Grad 7 gives 51, covering 357 degrees.
                 uint division = 360 / Grad;
-                if (graduations.Count != division)
+                if (labelledGraduations != division)
                 {
+                    labelledGraduations = division;
                     foreach (Text grad in graduations)
                     {
                         grad.gameObject.SetActive(false);
@@ -417,7 +423,7 @@ namespace CYTATOR.SyverioLive.Tools
 
                 for (int i = 0; i < graduations.Count; i++)
                 {
-                    graduations[i].GetComponent<RectTransform>().position = circle.GetPoint3D(i * Grad * Mathf.Deg2Rad / 2.0f);
+                    graduations[i].GetComponent<RectTransform>().position = circle.GetPoint3D(i * Grad * Mathf.Deg2Rad * Radius);
                 }
             }
             else

@@ -167,11 +167,11 @@ namespace CYTATOR.SyverioLive.Tools
         /// </summary>
         public void RemoveAllOutlines()
         {
-            // Strips only the appended material. Outline children made by AddOutline are not
-            // destroyed here.
-            foreach (Renderer outlinedRenderer in outlinedRenderers)
+            // Each outline goes as RemoveOutline takes it: its child made by AddOutline, else the
+            // appended material.
+            foreach (Renderer outlinedRenderer in new List<Renderer>(outlinedRenderers))
             {
-                RemoveMaterial(outlinedRenderer);
+                RemoveOutline(outlinedRenderer.gameObject);
             }
 
             outlinedRenderers.Clear();
@@ -249,7 +249,7 @@ namespace CYTATOR.SyverioLive.Tools
             // copy is removed per call.
             for (int j = renderer.sharedMaterials.Length - 1; j >= 0; j--)
             {
-                if (renderer.sharedMaterials[j].name.Equals(OUTLINE_MATERIAL_NAME))
+                if (renderer.sharedMaterials[j] && renderer.sharedMaterials[j].name.Equals(OUTLINE_MATERIAL_NAME))
                 {
                     Material[] mats = new Material[renderer.sharedMaterials.Length - 1];
                     // Two copies splice out index j. For example, with length 3 and j 1, [0] and

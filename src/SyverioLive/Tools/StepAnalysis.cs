@@ -71,7 +71,8 @@ namespace CYTATOR.SyverioLive.Tools
                 stepDetection.ActivateStepDetection();
                 // Re-seeding the hips position here stops the first frame after resuming from
                 // counting the movement made while paused.
-                lastHipsPosition.Set(stepDetection.Hips.position.x, stepDetection.Hips.position.z);
+                if (stepDetection.Hips)
+                    lastHipsPosition.Set(stepDetection.Hips.position.x, stepDetection.Hips.position.z);
                 timer.Start();
                 stepDetection.OnLeftFootGrounded += OnFootGrounded;
                 stepDetection.OnRightFootGrounded += OnFootGrounded;
@@ -80,6 +81,9 @@ namespace CYTATOR.SyverioLive.Tools
 
         private void LateUpdate()
         {
+            // No distance while there is no skeleton (no humanoid spawned, or it was killed).
+            if (!stepDetection.Hips)
+                return;
             // Only x and z are used, so vertical hip motion such as bobbing or crouching adds no
             // distance.
             Vector2 newHipsPosition = new Vector2(stepDetection.Hips.position.x, stepDetection.Hips.position.z);
@@ -135,12 +139,14 @@ namespace CYTATOR.SyverioLive.Tools
         /// </summary>
         public void ResetStepAnalysis()
         {
-            timer.Reset();
+            // A running analysis goes on timing from zero.
+            if (timer.IsRunning) timer.Restart();
+            else timer.Reset();
             TotalDistance = 0;
             StepNumber = 0;
             AverageStepWidth = 0;
 
-            if (stepDetection.Hips)
+            if (stepDetection && stepDetection.Hips)
                 lastHipsPosition.Set(stepDetection.Hips.position.x, stepDetection.Hips.position.z);
             else lastHipsPosition.Set(0,0);
         }

@@ -65,7 +65,9 @@ namespace CYTATOR.SyverioLive.UI
 
         public void GenerateDashboardTimeline()
         {
-            GameObject dashboardTimeline = GuiPanelsManager.GeneratePanel(GuiPanelType.DASHBOARD_TIMELINE, BottomPanelController.Content);
+            // Made beside the content, which Open clears when the panel is already open; Open then
+            // moves it in.
+            GameObject dashboardTimeline = GuiPanelsManager.GeneratePanel(GuiPanelType.DASHBOARD_TIMELINE, BottomPanelController.transform);
             if (dashboardTimeline)
             {
                 BottomPanelController.Open(dashboardTimeline.transform);

@@ -38,7 +38,8 @@ namespace CYTATOR.SyverioLive.UI
 
         public override void Close()
         {
-            // Close only starts the tween; Opened stays true until it reaches the start.
+            // Close only starts the tween back; Opened stays true until it reaches the start.
+            RightPanelTweener.isForward = false;
             RightPanelTweener.enabled = true;
         }
 

@@ -134,7 +134,8 @@ namespace CYTATOR.SyverioLive.UI
 			stepText.text = I18n.Tr("0 step");
 			stepWidthText.text = I18n.Tr("0 cm");
 			distanceProjection.text = I18n.Tr("0.0 km");
-			startButton.GetComponentInChildren<Text>().text = I18n.Tr("Start");
+			// A running analysis, shown again, keeps the label of the action of the next click.
+			startButton.GetComponentInChildren<Text>().text = I18n.Tr(stepAnalysis && stepAnalysis.Running ? "Pause" : "Start");
 		}
 	}
 }

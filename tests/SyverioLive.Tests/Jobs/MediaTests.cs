@@ -54,10 +54,13 @@ namespace SyverioLive.Tests.Jobs
             env.Do("click Canvas/MainMenu/Live");
             Engine.Step(3);
             Assert.Equal(0, adapter.Player.Control.GetCurrentTimeFrames());
+            int stale = 0;
+            adapter.OnTextureCreated += texture => stale++;
             Replay(env, take);
             var next = (AVProVideoPlayerAdapter)MonoBehaviourSingleton<MediaPlatform>.Instance.Player;
             Assert.NotSame(adapter, next);
             Assert.Same(adapter.Player, next.Player);
+            Assert.Equal(0, stale); // the stopped adapter is done with the player's new video
         }
     }
 }

@@ -66,6 +66,11 @@ namespace SyverioLive.Tests.Jobs
             Engine.Step();
             zoom = Zoom();
             Assert.Equal((0.2f, 0.6f), (zoom.MinimumHandle.Value, zoom.MaximumHandle.Value));
+
+            // Made again while the bottom panel holds the old one: the new one stays.
+            MonoBehaviourSingleton<ApplicationView>.Instance.GenerateDashboardTimeline();
+            Engine.Step();
+            Assert.NotNull(GuiPanelsManager.GetPanel(GuiPanelType.DASHBOARD_TIMELINE));
         }
 
         [Fact]

@@ -65,6 +65,12 @@ namespace SyverioLive.Tests.Jobs
             env.Do("click " + panel + "Reset");
             Assert.Contains(panel + "Steps: Text \"0 step\"", env.Do("show"));
             Assert.Equal(0, analysis.TotalDistance);
+
+            // Reset while running: the time runs on from zero.
+            env.Do("click " + panel + "Start");
+            analysis.ResetStepAnalysis();
+            Walk(1);
+            Assert.True(analysis.DistanceProjection > 0);
         }
 
         [Fact]
@@ -78,11 +84,23 @@ namespace SyverioLive.Tests.Jobs
             Assert.Contains("3DCanvas/AngleText(Clone): Text \"30.00\"", env.Do("show"));
             Assert.Equal(0.5f, Vector3.Distance(forearm.position, GameObject.Find("3DCanvas").transform.position), 3);
 
-            forearm.GetComponent<BiomechaDrawer>().DrawFullCircle = true;
-            Engine.Step();
-            var graduations = env.Do("show").Split('\n').Where(l => l.StartsWith("CircleGraduations/")).ToArray();
+            var drawer = forearm.GetComponent<BiomechaDrawer>();
+            drawer.DrawFullCircle = true;
+            string[] Graduations() { Engine.Step(); return env.Do("show").Split('\n').Where(l => l.StartsWith("CircleGraduations/")).ToArray(); }
+            var graduations = Graduations();
             Assert.Equal(12, graduations.Length);
             Assert.Contains("CircleGraduations/AngleText(Clone): Text \"-150.00\"", graduations);
+
+            // The smallest step labels all 72; on a circle of radius 1, a label every quarter turn.
+            drawer.Grad = 5;
+            graduations = Graduations();
+            Assert.Equal(72, graduations.Length);
+            Assert.Contains("CircleGraduations/AngleText(Clone): Text \"-5.00\"", graduations);
+            drawer.Grad = 90;
+            drawer.Radius = 1;
+            Assert.Equal(4, Graduations().Length);
+            Transform labels = GameObject.Find("CircleGraduations").transform;
+            Assert.InRange(Vector3.Angle(labels.GetChild(0).position - forearm.position, labels.GetChild(1).position - forearm.position), 89, 91);
         }
 
         [Fact]
@@ -104,6 +122,12 @@ namespace SyverioLive.Tests.Jobs
             Assert.True(outline.RemoveOutline(body));
             Engine.Step();
             Assert.Null(body.transform.Find("Body [outline]"));
+
+            // Removing all outlines takes the child too.
+            Assert.True(outline.AddOutline(body));
+            outline.RemoveAllOutlines();
+            Engine.Step();
+            Assert.Null(body.transform.Find("Body [outline]"));
         }
 
         [Fact]
@@ -123,6 +147,13 @@ namespace SyverioLive.Tests.Jobs
             Assert.Null(GameObject.Find("Canvas/RightPanel"));
             Assert.DoesNotContain("SnapAssessment(Clone)", env.Do("show"));
             Assert.Equal(Quaternion.identity, button.localRotation);
+
+            // Closed while still opening, it goes back too.
+            env.Do("click Canvas/LiveView/SnapAssessment");
+            Engine.Step(2);
+            env.Do("click Canvas/LiveView/SnapAssessment");
+            Engine.Step(15);
+            Assert.Null(GameObject.Find("Canvas/RightPanel"));
         }
     }
 }

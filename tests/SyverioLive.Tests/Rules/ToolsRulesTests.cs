@@ -86,6 +86,19 @@ namespace SyverioLive.Tests.Rules
         }
 
         [Fact]
+        public void StepAnalysisStartedWithoutAHumanoidRunsAndCountsNothing()
+        {
+            using var env = new TestEnv();
+            var analysis = new GameObject("StepAnalysis", typeof(StepDetection), typeof(StepAnalysis)).GetComponent<StepAnalysis>();
+            Engine.Step();
+            analysis.StartStepAnalysis();
+            Engine.Step(5);
+            Assert.True(analysis.Running);
+            Assert.Equal(0, analysis.TotalDistance);
+            Assert.DoesNotContain(env.Log, line => line.StartsWith("Exception"));
+        }
+
+        [Fact]
         public void AngleDrawerMethodsGiveTheSignedAngleAboutTheNormalOrTheLocalRotation()
         {
             using var env = new TestEnv();
