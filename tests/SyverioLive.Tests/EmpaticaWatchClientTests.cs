@@ -89,6 +89,7 @@ namespace SyverioLive.Tests
                 current.Client.Shutdown(SocketShutdown.Both);
                 Assert.True(SpinWait.SpinUntil(() => { lock (env.Log) return env.Log.Any(l => l.Contains("Empatica server has unexpectedly exited")); }, 5000));
                 Assert.True(SpinWait.SpinUntil(() => { client.StartClient(); return Sent("device_subscribe") >= 6; }, 10000));
+                Thread.Sleep(300);
             }
             finally
             {
@@ -101,7 +102,7 @@ namespace SyverioLive.Tests
             string[] connect = { "device_discover_list", "device_connect_btle 9ff167", "device_connect 9ff167",
                 "device_subscribe acc ON", "device_subscribe gsr ON", "device_subscribe ibi ON" };
             Assert.Equal(connect.Prepend("device_discover_list").Concat(connect).Append("device_disconnect"), commands);
-            Assert.Equal(new[] { "gsr 0.5 0.75", "acc 1.5 10 -20 30", "gsr 2.5 0.25", "hr 4.5 72.5" }, received.Take(4));
+            Assert.Equal(new[] { "gsr 0.5 0.75", "acc 1.5 10 -20 30", "gsr 2.5 0.25", "hr 4.5 72.5" }, received);
             Assert.Single(errors.OfType<FormatException>());
         }
     }
