@@ -76,7 +76,7 @@ namespace SyverioLive.Tests
         }
 
         /// <summary>
-        /// Writes a lossless marker video (DESIGN.md): each frame's 2x2 markers, given as (stream, index, x, y) in
+        /// Writes a lossless marker video: each frame's 2x2 markers, given as (stream, index, x, y) in
         /// pixels from the top left, on a grey picture of width x height.
         /// </summary>
         public string MarkerVideo(string name, int frames, Func<int, IEnumerable<(int stream, int index, int x, int y)>> markers, int width = 320, int height = 240)

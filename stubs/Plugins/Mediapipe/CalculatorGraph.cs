@@ -1,4 +1,4 @@
-// Stand-in of MediaPipe's holistic CalculatorGraph: finds the landmarks as coloured markers in the frame (DESIGN.md).
+// Stand-in of MediaPipe's holistic CalculatorGraph: finds the landmarks as coloured markers in the frame.
 using System;
 using System.Collections.Generic;
 using System.Linq;
