@@ -130,21 +130,21 @@ namespace CYTATOR.SyverioLive.Mediapipe
 			m_AvatarArticulations[(int)PoseLandmark.LEFT_ANKLE].rotation			= Quaternion.FromToRotation(Vector3.forward, poseLandmarks[(int)PoseLandmark.LEFT_FOOT_INDEX] - poseLandmarks[(int)PoseLandmark.LEFT_HEEL]);
 			m_AvatarArticulations[(int)PoseLandmark.RIGHT_ANKLE].rotation			= Quaternion.FromToRotation(Vector3.forward, poseLandmarks[(int)PoseLandmark.RIGHT_FOOT_INDEX] - poseLandmarks[(int)PoseLandmark.RIGHT_HEEL]);
 
-			// Despite its name this is the midpoint between the eyes, used as the top end of the
-			// neck vector.
-			Vector3 rightEyeLeftEyeVector = (poseLandmarks[(int)PoseLandmark.LEFT_EYE] + poseLandmarks[(int)PoseLandmark.RIGHT_EYE]) / 2;
+			// The midpoint between the two sides of the head, used as the top end of the neck
+			// vector.
+			Vector3 headMidpoint = (poseLandmarks[(int)PoseLandmark.LEFT_HEAD_REFERENCE] + poseLandmarks[(int)PoseLandmark.RIGHT_HEAD_REFERENCE]) / 2;
 
 			// Neck orientation
-			m_NeckArticulation.rotation = Quaternion.FromToRotation(Vector3.up, rightEyeLeftEyeVector - shoulderMidVector);
+			m_NeckArticulation.rotation = Quaternion.FromToRotation(Vector3.up, headMidpoint - shoulderMidVector);
 
 			// Head orientation
-			Vector3 mouthDiff = poseLandmarks[(int)PoseLandmark.MOUTH_LEFT] - poseLandmarks[(int)PoseLandmark.MOUTH_RIGHT];
-			// Drops x so only the mouth line's height and depth tilt the head; side-to-side
-			// heading comes from the eye line.
-			Quaternion inclination = Quaternion.FromToRotation(Vector3.up, new Vector3(0, mouthDiff.y, mouthDiff.z));
-			Quaternion lookingForwards = Quaternion.FromToRotation(Vector3.right, poseLandmarks[(int)PoseLandmark.RIGHT_EYE] - poseLandmarks[(int)PoseLandmark.LEFT_EYE]);
+			Vector3 headUp = poseLandmarks[(int)PoseLandmark.TOP_HEAD_REFERENCE] - poseLandmarks[(int)PoseLandmark.BOTTOM_HEAD_REFERENCE];
+			// Drops x so only the bottom-to-top line's height and depth tilt the head; side-to-side
+			// heading comes from the line between the head's sides.
+			Quaternion inclination = Quaternion.FromToRotation(Vector3.up, new Vector3(0, headUp.y, headUp.z));
+			Quaternion lookingForwards = Quaternion.FromToRotation(Vector3.right, poseLandmarks[(int)PoseLandmark.RIGHT_HEAD_REFERENCE] - poseLandmarks[(int)PoseLandmark.LEFT_HEAD_REFERENCE]);
 
-			// Tilt is applied after the eye-line heading, so swapping the factors gives a
+			// Tilt is applied after the side-to-side heading, so swapping the factors gives a
 			// different head pose.
 			m_HeadArticulation.rotation = inclination * lookingForwards;
 		}

@@ -108,9 +108,9 @@ namespace CYTATOR.SyverioLive.Mediapipe
         SPINE = 16,
         PELVIS = 17,
 
-        LEFT_EYE = 18,
-        RIGHT_EYE = 19,
-        MOUTH_LEFT = 20,
-        MOUTH_RIGHT = 21
+        LEFT_HEAD_REFERENCE = 18,
+        RIGHT_HEAD_REFERENCE = 19,
+        TOP_HEAD_REFERENCE = 20,
+        BOTTOM_HEAD_REFERENCE = 21
     }
 }
