@@ -20,8 +20,8 @@ namespace CYTATOR.SyverioLive.Mediapipe
             base.Draw(landmarks, lineWidth);
 
             var linePoints = m_Lines[0].points2;
-            linePoints[0] = (landmarks.PoseLandmarks[1] + landmarks.PoseLandmarks[0]) / 2;
-            linePoints[1] = (landmarks.PoseLandmarks[18] + landmarks.PoseLandmarks[19]) / 2;
+            linePoints[0] = (landmarks.PoseLandmarks[(int)PoseLandmark.RIGHT_SHOULDER] + landmarks.PoseLandmarks[(int)PoseLandmark.LEFT_SHOULDER]) / 2;
+            linePoints[1] = (landmarks.PoseLandmarks[(int)PoseLandmark.LEFT_HEAD_REFERENCE] + landmarks.PoseLandmarks[(int)PoseLandmark.RIGHT_HEAD_REFERENCE]) / 2;
 
             m_Lines[0].Draw();
         }

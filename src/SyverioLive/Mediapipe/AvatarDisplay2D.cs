@@ -45,10 +45,10 @@ namespace CYTATOR.SyverioLive.Mediapipe
         {
             var landmarks = new Landmarks(poseLandmarks, leftHandLandmarks, rightHandLandmarks, m_ScreenRectTransform.rect.size);
 
-            // The width scales with the distance between pose landmarks 0 and 1 and is clamped to
+            // The width scales with the distance between the shoulders and is clamped to
             // the range 3 to 15. For example, a distance of 200 gives 0.04 × 200 − 1 = 7. Without a
             // pose (its parts then hide) the hands take the smallest width.
-            float poseDistance = landmarks.PoseLandmarks == null ? 0 : Vector2.Distance(landmarks.PoseLandmarks[0], landmarks.PoseLandmarks[1]);
+            float poseDistance = landmarks.PoseLandmarks == null ? 0 : Vector2.Distance(landmarks.PoseLandmarks[(int)PoseLandmark.LEFT_SHOULDER], landmarks.PoseLandmarks[(int)PoseLandmark.RIGHT_SHOULDER]);
             float lineWidth = Mathf.Clamp(0.04f * poseDistance - 1, 3, LINES_MAX_WIDTH);
 
             m_Avatar.Draw(landmarks, lineWidth);

@@ -129,29 +129,42 @@ namespace CYTATOR.SyverioLive.Mediapipe
         {
             var originalLandmarkList = new Vector3[EnumExtension.Count<PoseLandmark>()];
             // Mediapipe pose indexes 11 to 16 (shoulders to wrists), then 23 onwards (hips to feet)
-            for (int mediapipeIndex = 11, avatarIndex = 0; mediapipeIndex < poseLandmarks.Count; mediapipeIndex++)
+            for (int mediapipeIndex = (int)MediapipePoseLandmark.LeftShoulder, avatarIndex = 0; mediapipeIndex < poseLandmarks.Count; mediapipeIndex++)
             {
-                if (mediapipeIndex == 17)
+                if (mediapipeIndex == (int)MediapipePoseLandmark.LeftPinky)
                 {
-                    mediapipeIndex = 23;
+                    mediapipeIndex = (int)MediapipePoseLandmark.LeftHip;
                 }
-                originalLandmarkList[avatarIndex] = new Vector3(-(poseLandmarks[mediapipeIndex].X), -(poseLandmarks[
-                                                               mediapipeIndex].Y), -(poseLandmarks[mediapipeIndex].Z));
+                originalLandmarkList[avatarIndex] = new Vector3(-(poseLandmarks[mediapipeIndex].X), -(poseLandmarks[mediapipeIndex].Y), -(poseLandmarks[mediapipeIndex].Z));
                 ++avatarIndex;
             }
 
             // Index 17 is the midpoint of avatar 6 and 7, which are MediaPipe 23 and 24.
-            originalLandmarkList[17] = (originalLandmarkList[6] + originalLandmarkList[
-                                                                       7]) / 2f;
+            originalLandmarkList[(int)PoseLandmark.PELVIS] = (originalLandmarkList[(int)PoseLandmark.LEFT_HIP] + originalLandmarkList[(int)PoseLandmark.RIGHT_HIP]) / 2f;
             // Head landmarks at indexes 18+: ears, nose and center of the mouth
-            originalLandmarkList[18] = new Vector3(-(poseLandmarks[7].X), -(poseLandmarks[7].Y), -(poseLandmarks[7].Z));
-            originalLandmarkList[19] = new Vector3(-(poseLandmarks[8].X), -(poseLandmarks[8].Y), -(poseLandmarks[8].Z));
-            var mouth1 = new Vector3(-(poseLandmarks[9].X), -(poseLandmarks[9].Y), -(poseLandmarks[9].Z));
-            var mouth2 = new Vector3(-(poseLandmarks[10].X), -(poseLandmarks[10].Y), -(poseLandmarks[10].Z));
-            originalLandmarkList[21] =
-                (mouth1 + mouth2) / 2f;
+            originalLandmarkList[(int)PoseLandmark.LEFT_HEAD_REFERENCE] = new Vector3(
+                -(poseLandmarks[(int)MediapipePoseLandmark.LeftEar].X),
+                -(poseLandmarks[(int)MediapipePoseLandmark.LeftEar].Y),
+                -(poseLandmarks[(int)MediapipePoseLandmark.LeftEar].Z));
+            originalLandmarkList[(int)PoseLandmark.RIGHT_HEAD_REFERENCE] = new Vector3(
+                -(poseLandmarks[(int)MediapipePoseLandmark.RightEar].X),
+                -(poseLandmarks[(int)MediapipePoseLandmark.RightEar].Y),
+                -(poseLandmarks[(int)MediapipePoseLandmark.RightEar].Z));
+            var mouthLeft = new Vector3(
+                -(poseLandmarks[(int)MediapipePoseLandmark.MouthLeft].X),
+                -(poseLandmarks[(int)MediapipePoseLandmark.MouthLeft].Y),
+                -(poseLandmarks[(int)MediapipePoseLandmark.MouthLeft].Z));
+            var mouthRight = new Vector3(
+                -(poseLandmarks[(int)MediapipePoseLandmark.MouthRight].X),
+                -(poseLandmarks[(int)MediapipePoseLandmark.MouthRight].Y),
+                -(poseLandmarks[(int)MediapipePoseLandmark.MouthRight].Z));
+            originalLandmarkList[(int)PoseLandmark.BOTTOM_HEAD_REFERENCE] =
+                (mouthLeft + mouthRight) / 2f;
 
-            originalLandmarkList[20] = new Vector3(-(poseLandmarks[0].X), -(poseLandmarks[0].Y), -(poseLandmarks[0].Z));
+            originalLandmarkList[(int)PoseLandmark.TOP_HEAD_REFERENCE] = new Vector3(
+                -(poseLandmarks[(int)MediapipePoseLandmark.Nose].X),
+                -(poseLandmarks[(int)MediapipePoseLandmark.Nose].Y),
+                -(poseLandmarks[(int)MediapipePoseLandmark.Nose].Z));
 
             return originalLandmarkList;
         }
@@ -163,29 +176,29 @@ namespace CYTATOR.SyverioLive.Mediapipe
         protected Vector3[] ProcessHeadLandmarks(RepeatedField<NormalizedLandmark> faceLandmarks, Vector3[] poseLandmarks)
         {
             //Find center point between shoulders e.g neck location
-            var neck = (poseLandmarks[1] + poseLandmarks[0]) / 2;
+            var neck = (poseLandmarks[(int)PoseLandmark.RIGHT_SHOULDER] + poseLandmarks[(int)PoseLandmark.LEFT_SHOULDER]) / 2;
             // Assigning avatar landmark val = Face landmark val + Neck location z (shoulder center point z where neck located)
             // @See https://github.com/google/mediapipe/issues/636
 
             // Face sides, top of the head and chin
-            poseLandmarks[18] = new Vector3(-(
-                faceLandmarks[454].X), -(
-                faceLandmarks[454].Y), -(
-                faceLandmarks[454].Z) + neck.z);
+            poseLandmarks[(int)PoseLandmark.LEFT_HEAD_REFERENCE] = new Vector3(
+                -(faceLandmarks[(int)MediapipeFaceLandmark.LeftFaceExtremity].X),
+                -(faceLandmarks[(int)MediapipeFaceLandmark.LeftFaceExtremity].Y),
+                -(faceLandmarks[(int)MediapipeFaceLandmark.LeftFaceExtremity].Z) + neck.z);
             // Face mesh 454 and 234 are the two sides of the face, 152 is the chin and 10 is the
             // top of the head, as the comment above says.
-            poseLandmarks[19] = new Vector3(-(
-                faceLandmarks[234].X), -(
-                faceLandmarks[234].Y), -(
-                faceLandmarks[234].Z) + neck.z);
-            poseLandmarks[21] = new Vector3(-(
-                faceLandmarks[152].X), -(
-                faceLandmarks[152].Y), -(faceLandmarks[
-                                                                               152].Z) + neck.z);
-            poseLandmarks[20] =
-                new Vector3(-(faceLandmarks[10].X),
-                    -(faceLandmarks[10].Y), -(faceLandmarks[
-                                                                              10].Z) + neck.z);
+            poseLandmarks[(int)PoseLandmark.RIGHT_HEAD_REFERENCE] = new Vector3(
+                -(faceLandmarks[(int)MediapipeFaceLandmark.RightFaceExtremity].X),
+                -(faceLandmarks[(int)MediapipeFaceLandmark.RightFaceExtremity].Y),
+                -(faceLandmarks[(int)MediapipeFaceLandmark.RightFaceExtremity].Z) + neck.z);
+            poseLandmarks[(int)PoseLandmark.BOTTOM_HEAD_REFERENCE] = new Vector3(
+                -(faceLandmarks[(int)MediapipeFaceLandmark.BottomFaceExtremity].X),
+                -(faceLandmarks[(int)MediapipeFaceLandmark.BottomFaceExtremity].Y),
+                -(faceLandmarks[(int)MediapipeFaceLandmark.BottomFaceExtremity].Z) + neck.z);
+            poseLandmarks[(int)PoseLandmark.TOP_HEAD_REFERENCE] = new Vector3(
+                -(faceLandmarks[(int)MediapipeFaceLandmark.TopFaceExtremity].X),
+                -(faceLandmarks[(int)MediapipeFaceLandmark.TopFaceExtremity].Y),
+                -(faceLandmarks[(int)MediapipeFaceLandmark.TopFaceExtremity].Z) + neck.z);
 
             return poseLandmarks;
         }

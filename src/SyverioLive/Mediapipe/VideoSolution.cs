@@ -73,12 +73,12 @@ namespace CYTATOR.SyverioLive.Mediapipe
                     if (leftHandLandmarks?.Landmark?.Count() > 0)
                     {
                         m_SavedLeftHandLandmarks[m_ImageSource.CurrentFrame] =
-                            ProcessHandLandmark(leftHandLandmarks.Landmark, m_SavedPoseLandmarks[m_ImageSource.CurrentFrame][4]);
+                            ProcessHandLandmark(leftHandLandmarks.Landmark, m_SavedPoseLandmarks[m_ImageSource.CurrentFrame][(int)PoseLandmark.LEFT_WRIST]);
                         // Avatar slot 4 is the left wrist (MediaPipe 15). It takes the x and y of
                         // the hand model's wrist but keeps the z from the pose.
-                        m_SavedPoseLandmarks[m_ImageSource.CurrentFrame][4] =
+                        m_SavedPoseLandmarks[m_ImageSource.CurrentFrame][(int)PoseLandmark.LEFT_WRIST] =
                             m_SavedLeftHandLandmarks[m_ImageSource.CurrentFrame][(int)MediapipeHandLandmarks.WRIST].SetZ(
-                                m_SavedPoseLandmarks[m_ImageSource.CurrentFrame][4].z);
+                                m_SavedPoseLandmarks[m_ImageSource.CurrentFrame][(int)PoseLandmark.LEFT_WRIST].z);
                     }
                     else
                     {
@@ -87,12 +87,12 @@ namespace CYTATOR.SyverioLive.Mediapipe
                     if (rightHandLandmarks?.Landmark?.Count() > 0)
                     {
                         m_SavedRightHandLandmarks[m_ImageSource.CurrentFrame] =
-                            ProcessHandLandmark(rightHandLandmarks.Landmark, m_SavedPoseLandmarks[m_ImageSource.CurrentFrame][5]);
+                            ProcessHandLandmark(rightHandLandmarks.Landmark, m_SavedPoseLandmarks[m_ImageSource.CurrentFrame][(int)PoseLandmark.RIGHT_WRIST]);
                         // Avatar slot 5 is the right wrist (MediaPipe 16), handled the same way as
                         // slot 4.
-                        m_SavedPoseLandmarks[m_ImageSource.CurrentFrame][5] =
+                        m_SavedPoseLandmarks[m_ImageSource.CurrentFrame][(int)PoseLandmark.RIGHT_WRIST] =
                             m_SavedRightHandLandmarks[m_ImageSource.CurrentFrame][(int)MediapipeHandLandmarks.WRIST].SetZ(
-                                m_SavedPoseLandmarks[m_ImageSource.CurrentFrame][5].z);
+                                m_SavedPoseLandmarks[m_ImageSource.CurrentFrame][(int)PoseLandmark.RIGHT_WRIST].z);
                     }
                     else
                     {

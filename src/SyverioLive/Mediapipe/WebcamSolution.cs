@@ -110,12 +110,12 @@ namespace CYTATOR.SyverioLive.Mediapipe
                 var rightHandLandmarks = m_RightHandLandmarks;
                 if (leftHandLandmarks != null)
                 {
-                    m_PoseLandmarks[(int) PoseLandmark.LEFT_WRIST] = leftHandLandmarks[0];
+                    m_PoseLandmarks[(int) PoseLandmark.LEFT_WRIST] = leftHandLandmarks[(int) MediapipeHandLandmarks.WRIST];
                 }
 
                 if (rightHandLandmarks != null)
                 {
-                    m_PoseLandmarks[(int) PoseLandmark.RIGHT_WRIST] = rightHandLandmarks[0];
+                    m_PoseLandmarks[(int) PoseLandmark.RIGHT_WRIST] = rightHandLandmarks[(int) MediapipeHandLandmarks.WRIST];
                 }
 
                 m_AvatarRotationProcessing.ProcessAvatarRotation(m_PoseLandmarks);
