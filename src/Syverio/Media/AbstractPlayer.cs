@@ -19,11 +19,11 @@ namespace CYTATOR.Syverio.Media
         protected RawImage m_Screen;
         private readonly bool m_ForceRawImage;
 
-        /// <param name="foceRawImage">Whether SetUpScreen replaces a texture the screen already shows.</param>
-        protected AbstractPlayer(RawImage rawImage, bool foceRawImage)
+        /// <param name="forceRawImage">Whether SetUpScreen replaces a texture the screen already shows.</param>
+        protected AbstractPlayer(RawImage rawImage, bool forceRawImage)
         {
             m_Screen = rawImage;
-            m_ForceRawImage = foceRawImage;
+            m_ForceRawImage = forceRawImage;
         }
 
         public MediaPlayerMode Mode => m_Mode;

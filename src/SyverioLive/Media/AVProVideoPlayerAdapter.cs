@@ -15,7 +15,7 @@ namespace CYTATOR.SyverioLive.Media
         private readonly AudioSource m_AudioSource;
         private readonly ResolveToRenderTexture m_AVProRenderTexture;
 
-        public AVProVideoPlayerAdapter(RawImage rawImage, AudioSource audioSource, string videoFile, MediaPlayer player, ResolveToRenderTexture renderTexture) : base(rawImage: rawImage, foceRawImage: true)
+        public AVProVideoPlayerAdapter(RawImage rawImage, AudioSource audioSource, string videoFile, MediaPlayer player, ResolveToRenderTexture renderTexture) : base(rawImage: rawImage, forceRawImage: true)
         {
             Player = player;
             m_AVProRenderTexture = renderTexture;

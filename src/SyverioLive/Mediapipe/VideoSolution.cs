@@ -112,8 +112,8 @@ namespace CYTATOR.SyverioLive.Mediapipe
         {
             // Unsubscribes first so that saving happens only once, even if the event fires again.
             m_ImageSource.OnVideoProcessed -= VideoAnalyzed;
-            var fileId = m_MocapRecorder.Serialize(motionFilePath, frameCount, duration);
-            m_ImageSource.SaveVideo(fileId, m_SavedPoseLandmarks, m_SavedLeftHandLandmarks, m_SavedRightHandLandmarks);
+            var mocapBytes = m_MocapRecorder.Serialize(motionFilePath, frameCount, duration);
+            m_ImageSource.SaveVideo(mocapBytes, m_SavedPoseLandmarks, m_SavedLeftHandLandmarks, m_SavedRightHandLandmarks);
             // Data is cleared only after Serialize and SaveVideo have both used it.
             m_MocapRecorder.ClearData();
         }

@@ -77,14 +77,14 @@ namespace CYTATOR.SyverioLive.Mediapipe
 				// its folder; captured videos arrive with their take.
 				if (m_RecordedTake == null)
 				{
-					string webcamVideoPath = m_VideoPlayerAdapter.Player.MediaPath.Path;
-					m_RecordedTake = MonoBehaviourSingleton<AbstractTakeStorage>.Instance.InsertTakeCurrentProject(Path.GetFileNameWithoutExtension(webcamVideoPath), DateTime.Now, "");
-					File.Copy(webcamVideoPath, Path.Combine(m_RecordedTake.GetFolderPath(), Path.GetFileName(webcamVideoPath)));
+					string videoPath = m_VideoPlayerAdapter.Player.MediaPath.Path;
+					m_RecordedTake = MonoBehaviourSingleton<AbstractTakeStorage>.Instance.InsertTakeCurrentProject(Path.GetFileNameWithoutExtension(videoPath), DateTime.Now, "");
+					File.Copy(videoPath, Path.Combine(m_RecordedTake.GetFolderPath(), Path.GetFileName(videoPath)));
 					MonoBehaviourSingleton<AbstractTakeStorage>.Instance.InsertVideo(
 						m_RecordedTake.ID,
 						(long)info.GetDuration(),
-						new FileInfo( webcamVideoPath ).Length,
-						Path.GetFileName( webcamVideoPath )
+						new FileInfo( videoPath ).Length,
+						Path.GetFileName( videoPath )
 						);
 				}
 

@@ -13,10 +13,10 @@ namespace CYTATOR.SyverioLive.Tools
         [DllImport("user32.dll")]
         private static extern IntPtr GetActiveWindow();
 
-        private static Int32 SW_MINIMIZE = 2;
+        private static Int32 SW_SHOWMINIMIZED = 2;
         public static void Minimize()
         {
-            ShowWindow(GetActiveWindow(), SW_MINIMIZE);
+            ShowWindow(GetActiveWindow(), SW_SHOWMINIMIZED);
         }
     }
 

@@ -21,10 +21,10 @@ namespace CYTATOR.SyverioLive.Tools
 
         private void Start()
         {
-            foreach (OutlineData oul in outliners)
+            foreach (OutlineData outliner in outliners)
             {
                 // One single-renderer list per entry, so each entry can keep its own colour.
-                outlinePostEffect.AddRenderers(new List<Renderer>() { oul.renderer }, oul.color, oul.depthType);
+                outlinePostEffect.AddRenderers(new List<Renderer>() { outliner.renderer }, outliner.color, outliner.depthType);
             }
         }
 

@@ -73,11 +73,11 @@ namespace CYTATOR.SyverioLive.UI
                 recorderGUI.SetStartRecordBehavior(TryStartRecord);
             }
 
-            var comp = recorderGUI.GetComponent<WebcamManagerGUI>();
-            comp.SetUp(m_MediaPlatformGUI);
+            var webcamManagerGUI = recorderGUI.GetComponent<WebcamManagerGUI>();
+            webcamManagerGUI.SetUp(m_MediaPlatformGUI);
             // This handler is added on every BeginDisplay and never removed here, so it relies on
             // the recorder panel being destroyed in EndDisplay.
-            comp.OnWebcamSelected += MonoBehaviourSingleton<MediaPlatform>.Instance.OpenWebcamPlayer;
+            webcamManagerGUI.OnWebcamSelected += MonoBehaviourSingleton<MediaPlatform>.Instance.OpenWebcamPlayer;
         }
 
         /// <summary>
