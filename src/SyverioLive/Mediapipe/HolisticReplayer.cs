@@ -33,7 +33,7 @@ namespace CYTATOR.SyverioLive.Mediapipe
 		private void OnEnable()
 		{
 			var take = MonoBehaviourSingleton<TakeManager>.Instance.OpenedTake.StorageTake;
-			string landmarksFilepath = ITakeExtensions.TakeFile(take,ITakeExtensions.GenerateTakeFileName(take,LANDMARKS_FILE, "bin"));
+			string landmarksFilepath = take.TakeFile(take.GenerateTakeFileName(LANDMARKS_FILE, "bin"));
 
 			// Takes saved without a landmarks file show no overlay, and LateUpdate then does
 			// nothing.
@@ -93,7 +93,7 @@ namespace CYTATOR.SyverioLive.Mediapipe
 			if (player.IsTextureCreated)
 			{
 				avatarScreen.GetComponentInParent<AspectRatioFitter>().aspectRatio = (float)player.PlayerTexture.width /
-					(float)player.PlayerTexture.height;
+					player.PlayerTexture.height;
 			}
 			else
 			{
@@ -107,7 +107,7 @@ namespace CYTATOR.SyverioLive.Mediapipe
 			// Unsubscribes at once so the resize happens only once per creation.
 			player.OnTextureCreated -= ResizeOnTextureCreated;
 
-			GetComponentInChildren<AspectRatioFitter>().aspectRatio = (float)texture.width / (float)texture.height;
+			GetComponentInChildren<AspectRatioFitter>().aspectRatio = (float)texture.width / texture.height;
 		}
 
 		private void OnDisable()

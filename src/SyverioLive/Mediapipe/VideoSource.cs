@@ -68,7 +68,7 @@ namespace CYTATOR.SyverioLive.Mediapipe
 			CurrentFrame += 1;
 			IMediaInfo info = m_VideoPlayerAdapter.Player.Info;
 			// Progress rises from 1/N to 1 over N steps.
-			m_ImportProgressHandler.SetProgress((float)CurrentFrame / (float)info.GetDurationFrames(0));
+			m_ImportProgressHandler.SetProgress((float)CurrentFrame / info.GetDurationFrames(0));
 
 			// Exact equality means the end is handled once; steps past the duration skip it.
 			if (CurrentFrame == info.GetDurationFrames(0))
@@ -121,8 +121,6 @@ namespace CYTATOR.SyverioLive.Mediapipe
 		/// </summary>
 		public void SaveVideo(long mocapBytes, Vector3[][] poseLandmarks, Vector3[][] leftHandLandmarks, Vector3[][] rightHandLandmarks)
 		{
-			string importPath = m_VideoPlayerAdapter.Player.MediaPath.Path;
-
 			int durationFrames = m_VideoPlayerAdapter.Player.Info.GetDurationFrames(0);
 			MonoBehaviourSingleton<AbstractTakeStorage>.Instance.InsertMocap(
 					m_RecordedTake.ID, 

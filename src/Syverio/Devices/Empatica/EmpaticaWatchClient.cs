@@ -149,9 +149,7 @@ namespace CYTATOR.Syverio.Devices.Empatica
 
             ResetFields();
 
-            IPHostEntry ipHostInfo = new IPHostEntry { AddressList = new IPAddress[] { IPAddress.Parse(serverAddress) } };
-
-            remoteEndPoint = new IPEndPoint(ipHostInfo.AddressList[0], serverPort);
+            remoteEndPoint = new IPEndPoint(IPAddress.Parse(serverAddress), serverPort);
         }
 
         #region Client methods
