@@ -49,9 +49,9 @@ namespace SyverioLive.Tests
             Assert.Equal(0.01f, material.GetFloat(width));
 
             outline.SetCornerAdjust(-1f);
-            Assert.Equal(0f, material.GetFloat(corner));
+            Assert.Equal(Outline.MIN_ADJUST, material.GetFloat(corner));
             outline.SetCornerAdjust(5f);
-            Assert.Equal(2f, material.GetFloat(corner));
+            Assert.Equal(Outline.MAX_ADJUST, material.GetFloat(corner));
             outline.SetCornerAdjust(1.5f);
             Assert.Equal(1.5f, material.GetFloat(corner));
         }

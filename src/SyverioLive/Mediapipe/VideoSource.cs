@@ -130,7 +130,7 @@ namespace CYTATOR.SyverioLive.Mediapipe
 					m_RecordedTake.GenerateTakeFileName("MotionCapture", "bin")
 					);
 					
-			string landmarksPath = m_RecordedTake.TakeFile(m_RecordedTake.GenerateTakeFileName("Landmarks", "bin"));
+			string landmarksPath = m_RecordedTake.TakeFile(m_RecordedTake.GenerateTakeFileName(HolisticReplayer.LANDMARKS_FILE, "bin"));
 			// HolisticReplayer reads this file back under the same landmarks file name.
 			Serializer.Serialize(new LandmarksArraySerializable(poseLandmarks, leftHandLandmarks, rightHandLandmarks), landmarksPath);
 			

@@ -93,7 +93,7 @@ namespace CYTATOR.SyverioLive.Tools
             {
                 // The suffix lets RemoveOutline find this child by name. worldPositionStays false
                 // keeps it on the parent's local pose.
-                GameObject outlineGo = new GameObject(gameObject.name + " [outline]");
+                GameObject outlineGo = new GameObject(gameObject.name + OUTLINE_NAME_SUFFIX);
                 outlineGo.transform.SetParent(gameObject.transform, false);
 
                 // Reading .mesh gives the source object its own mesh instance, which the child
@@ -215,11 +215,11 @@ namespace CYTATOR.SyverioLive.Tools
             // Clamped to 0..2.
             if (cornerAdjust < MIN_ADJUST)
             {
-                cornerAdjust = 0;
+                cornerAdjust = MIN_ADJUST;
             }
             else if (cornerAdjust > MAX_ADJUST)
             {
-                cornerAdjust = 2;
+                cornerAdjust = MAX_ADJUST;
             }
             outlineMaterial.SetFloat(Shader.PropertyToID("g_flCornerAdjust"), cornerAdjust);
         }

@@ -29,7 +29,7 @@ namespace CYTATOR.SyverioLive.UI
             // Only MediaPipe takes without a Landmarks.bin file need the video analysed first.
             if ((mocap.Tracking == TrackingSystem.MEDIAPIPE_BLAZEPOSE.ToString()
                 || mocap.Tracking == TrackingSystem.MEDIAPIPE_HOLISTIC.ToString())
-                && !File.Exists(Take.TakeFile(Take.GenerateTakeFileName("Landmarks", "bin"))))
+                && !File.Exists(Take.TakeFile(Take.GenerateTakeFileName(HolisticReplayer.LANDMARKS_FILE, "bin"))))
             {
                 PopupManager.OpenComplexMessageBox(I18n.Tr(
                         "Do you want to generate the 2D avatar?{0}It will take some time.",

@@ -18,15 +18,15 @@ namespace SyverioLive.Tests.Jobs
         [Fact]
         public void StartOpensOnTheLiveViewWithRunningClockLockedReplayViewsStepAnalysisAndEmpatica()
         {
-            // The stand-in Empatica server on PATH, already listening (the client gives up at once on Linux otherwise).
+            // The stand-in Empatica server on PATH, already listening.
             string bin = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/bin"));
             string path = Environment.GetEnvironmentVariable("PATH");
             Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
             using var env = new TestEnv();
-            var server = Process.Start(Path.Combine(bin, "EmpaticaBLEServer.exe"), "KEY 127.0.0.1 28000");
+            var server = Process.Start(Path.Combine(bin, "EmpaticaBLEServer.exe"), $"KEY {EmpaticaWatchController.SERVER_ADDRESS} {EmpaticaWatchController.SERVER_PORT}");
             try
             {
-                for (int i = 0; i < 100 && !IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpListeners().Any(e => e.Port == 28000); i++)
+                for (int i = 0; i < 100 && !IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpListeners().Any(e => e.Port == EmpaticaWatchController.SERVER_PORT); i++)
                     Thread.Sleep(50);
                 env.Start();
 
