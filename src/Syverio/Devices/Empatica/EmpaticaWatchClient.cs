@@ -484,13 +484,17 @@ namespace CYTATOR.Syverio.Devices.Empatica
                     Array.Resize(ref messages, messages.Length - 1);
                 }
 
+                // One read at a time: once its response has come, the next command starts its own read.
+                bool streaming = deviceStreaming;
+                bool responseReceived = false;
                 foreach (string message in messages)
                 {
+                    responseReceived |= message.Split(' ')[0].Equals(RESPONSE_INDICATOR);
                     ProcessMessage(message);
                 }
 
-                // Before streaming, receiving goes on until the response has come.
-                if (deviceStreaming || !ReceiveDone.WaitOne(0))
+                // Before streaming, receiving goes on until this read has received the response.
+                if (streaming || !responseReceived)
                 {
                     socket.BeginReceive(messageData.Buffer, 0, MessageData.BUFFER_SIZE, SocketFlags.None, new AsyncCallback(ReceiveCallback), messageData);
                 }
