@@ -505,6 +505,10 @@ namespace CYTATOR.Syverio.Devices.Empatica
             catch (NullReferenceException)
             {
             }
+            catch (SocketException socketException) when (socketException.SocketErrorCode == SocketError.OperationAborted)
+            {
+                // The client has closed its socket while this read was pending.
+            }
             catch (SocketException)
             {
                 HandleServerClosedException();
